@@ -1,0 +1,68 @@
+/*
+ * The game scene's controller. On start it sets up the current theme's environment, builds the
+ * current level's map, puts the host on the selected motorcycle with the selected weapon, adds
+ * the level's rivals and its boss, and plays. Completing the race stops it, moves to the next
+ * level and counts the tasks that the result gives.
+ */
+using UnityEngine;
+
+public class GameScene : SceneBase
+{
+	protected override Page page
+	{
+		get { return Page.GameScene; }
+	}
+
+	public GameWorldMap map { get; private set; }
+	public MotorcycleHost host { get; private set; }
+	public Boss boss { get; private set; }
+
+	protected override void Start()
+	{
+		ThemeManager themeManager = ThemeManager.Instance;
+		LevelTemplate level = themeManager.currentLevel;
+		themeManager.currentTheme.SetupGlobalEnvironment();
+
+		map = new GameObject("GameWorldMap").AddComponent<GameWorldMap>();
+		map.Serialize(level.mapPath, true);
+		map.onGameCompleted = OnGameCompleted;
+		map.onAIBeAttacked = OnAIBeAttacked;
+
+		ShopDataMotorcycle motorcycle = ShopManager.Instance.selectedMotorcycle;
+		ShopDataWeapon weapon = ShopManager.Instance.selectedWeapon;
+		host = MotorcycleHost.Create(motorcycle.template, motorcycle.level, map);
+		host.player.SetWeapon(weapon.template, weapon.level);
+		map.InitPlayers(level.aiList);
+
+		if (level.boss != null) {
+			boss = Boss.Create(level.boss);
+			boss.target = host.transform;
+			boss.Play();
+		}
+
+		map.Play();
+	}
+
+	void OnAIBeAttacked(Motorcycle sender, Motorcycle aggressor, int combo)
+	{
+		if (aggressor == host && sender.HP <= 0) {
+			TaskManager.Instance.BeatPlayer();
+		}
+	}
+
+	void OnGameCompleted()
+	{
+		map.onGameCompleted = null;
+		map.Stop();
+		ThemeManager.Instance.CompleteGame();
+
+		TaskManager.Instance.Pass();
+		if (host.rank == 0) {
+			TaskManager.Instance.Win();
+		}
+		if (host.HPProgress >= 1f) {
+			TaskManager.Instance.PassWithFullBlood();
+		}
+		TaskManager.Instance.Save();
+	}
+}
