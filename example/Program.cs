@@ -1,0 +1,30 @@
+// Does the engine's part and nothing more: creates the start component, GameApplication, and runs
+// the frame loop at 60 frames a second for the given number of frames (600 by default), printing
+// what the game reports. The channel and other settings come from the stand-ins' settings (README).
+using System;
+using UnityEngine;
+
+int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+GameScene shown = null;
+int playTimes = -1;
+
+Engine.onSceneLoaded += scene => Console.WriteLine("scene loaded: " + scene);
+new GameObject("GameApplication").AddComponent<GameApplication>();
+
+for (int frame = 1; frame <= frames; frame++) {
+	Engine.Tick(1f / 60f);
+	GameScene game = UnityEngine.Object.FindObjectOfType<GameScene>();
+	if (!game || !game.map) continue;
+	if (game != shown) {
+		shown = game;
+		playTimes = ThemeManager.Instance.playTimes;
+		Console.WriteLine("level: " + ThemeManager.Instance.currentLevel.key + " (play " + (playTimes + 1) + ")");
+	}
+	if (ThemeManager.Instance.playTimes != playTimes) {
+		playTimes = ThemeManager.Instance.playTimes;
+		Console.WriteLine("completed, rank " + (game.host.rank + 1) + "; next level: " + ThemeManager.Instance.currentLevel.key);
+	}
+	if (frame % 60 == 0 && game.host) {
+		Console.WriteLine(string.Format("t={0:0}s progress {1:P0} rank {2} HP {3}", Time.time, game.map.gameProgress, game.host.rank + 1, game.host.HP));
+	}
+}
