@@ -41,6 +41,7 @@ public class GameScene : SceneBase
 		}
 
 		map.Play();
+		host.drive = true;
 	}
 
 	void OnAIBeAttacked(Motorcycle sender, Motorcycle aggressor, int combo)

@@ -12,7 +12,7 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
-		public string name { get; set; }
+		public virtual string name { get; set; }
 
 		public static implicit operator bool(Object o) { return !(o is null) && !o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -82,7 +82,6 @@ namespace UnityEngine
 		{
 			var c = (Component)Activator.CreateInstance(type);
 			c.gameObject = this;
-			c.name = name;
 			if (c is Transform t) {
 				// A RectTransform takes the place of the plain transform.
 				var old = transform;
@@ -152,6 +151,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

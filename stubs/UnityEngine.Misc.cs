@@ -209,7 +209,7 @@ namespace UnityEngine
 	/// folder that the setting UNITY_RESOURCES names): a text asset from path.txt or path.json, a
 	/// blank texture, sprite or material for path.png/.jpg/.mat or any other path, and placeholder
 	/// prefabs from path.prefab. A prefab file has one line an object, indented two spaces a level:
-	/// "name: Component Component ...".
+	/// "name: Component Component ...", where "position=x,y,z" and "scale=x,y,z" set its transform.
 	/// </summary>
 	public static class Resources
 	{
@@ -254,6 +254,12 @@ namespace UnityEngine
 					stack.Add(go.transform);
 					if (parts.Length < 2) continue;
 					foreach (var typeName in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) {
+						if (typeName.Contains('=')) {
+							var xyz = typeName.Split('=', ',').Skip(1).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+							if (typeName.StartsWith("scale")) go.transform.localScale = new Vector3(xyz[0], xyz[1], xyz[2]);
+							else go.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
+							continue;
+						}
 						var type = FindType(typeName);
 						if (type == null) throw new InvalidDataException(file + ": no component type " + typeName);
 						go.AddComponent(type);

@@ -1,7 +1,8 @@
 /*
  * Stand-in for the Unity engine's physics: no collision physics runs here. Queries (Raycast,
  * Linecast, BoxCast, CheckBox, OverlapSphereNonAlloc) report nothing hit; a Rigidbody moves its
- * transform by its velocity each fixed step; colliders keep their flags and report bounds.
+ * transform by its velocity each fixed step, pushed or braked by its wheel colliders' torque;
+ * colliders keep their flags and report bounds.
  */
 using System;
 
@@ -43,6 +44,9 @@ namespace UnityEngine
 		internal void Step(float dt)
 		{
 			if (isKinematic) return;
+			foreach (var wheel in GetComponentsInChildren<WheelCollider>()) {
+				if (wheel.attachedRigidbody == this) wheel.Drive(this, dt);
+			}
 			velocity *= Mathf.Clamp01(1f - drag * dt);
 			transform.position += velocity * dt;
 		}
@@ -83,7 +87,17 @@ namespace UnityEngine
 
 	public class WheelCollider : Collider
 	{
-		public float radius = 0.5f, motorTorque, brakeTorque, steerAngle;
+		public float radius = 0.5f, mass = 20f, motorTorque, brakeTorque, steerAngle;
+
+		/// <summary>Pushes the body along its forward by motorTorque / radius and brakes its forward speed toward 0.</summary>
+		internal void Drive(Rigidbody body, float dt)
+		{
+			Vector3 forward = body.transform.forward;
+			float scale = dt / radius / (body.mass + mass);
+			float speed = Vector3.Dot(body.velocity, forward) + motorTorque * scale;
+			float brake = Mathf.Min(Mathf.Abs(speed), brakeTorque * scale) * Math.Sign(speed);
+			body.velocity += forward * (motorTorque * scale - brake);
+		}
 
 		/// <summary>Turns per minute of a wheel rolling at the forward speed of its rigidbody.</summary>
 		public float rpm

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts on an empty engine with its own PlayerPrefs file and the config tables loaded.
+/// Each test starts on an empty engine with its own PlayerPrefs file, the config tables loaded and
+/// the game's managers not yet made.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -20,6 +22,11 @@ public abstract class GameTest : IDisposable
 		YHAPI.Recorder.calls.Clear();
 		GameApplication.StartupScene = string.Empty;
 		GameManager.Init();
+		foreach (var singleton in new[] { typeof(ThemeManager), typeof(ShopManager), typeof(TaskManager) }) {
+			foreach (var field in singleton.GetFields(BindingFlags.Static | BindingFlags.NonPublic)) {
+				if (field.FieldType == singleton) field.SetValue(null, null);
+			}
+		}
 	}
 
 	/// <summary>Runs the frame loop for the given seconds of game time at 60 frames a second.</summary>
