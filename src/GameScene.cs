@@ -2,7 +2,8 @@
  * The game scene's controller. On start it sets up the current theme's environment, builds the
  * current level's map, puts the host on the selected motorcycle with the selected weapon, adds
  * the level's rivals and its boss, and plays. Completing the race stops it, moves to the next
- * level and counts the tasks that the result gives.
+ * level and counts the tasks that the result gives. A rocket picked up in a boss level is mounted
+ * on the host's rider and its warhead sent at the boss.
  */
 using UnityEngine;
 
@@ -38,10 +39,19 @@ public class GameScene : SceneBase
 			boss = Boss.Create(level.boss);
 			boss.target = host.transform;
 			boss.Play();
+			host.onGetRocket += OnGetRocket;
 		}
 
 		map.Play();
 		host.drive = true;
+	}
+
+	void OnGetRocket(Collider other)
+	{
+		Rocket rocket = other.GetComponentInParent<Rocket>().AppendToPlayer(host.player);
+		if (boss) {
+			boss.BeAttacked(rocket.warHead, host);
+		}
 	}
 
 	void OnAIBeAttacked(Motorcycle sender, Motorcycle aggressor, int combo)

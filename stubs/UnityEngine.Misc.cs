@@ -209,7 +209,7 @@ namespace UnityEngine
 	/// folder that the setting UNITY_RESOURCES names): a text asset from path.txt or path.json, a
 	/// blank texture, sprite or material for path.png/.jpg/.mat or any other path, and placeholder
 	/// prefabs from path.prefab. A prefab file has one line an object, indented two spaces a level:
-	/// "name: Component Component ...", where "position=x,y,z" and "scale=x,y,z" set its transform.
+	/// "name: Component Component ...", where "position=x,y,z" and "scale=x,y,z" set its transform and "layer=n" its layer.
 	/// </summary>
 	public static class Resources
 	{
@@ -256,7 +256,8 @@ namespace UnityEngine
 					foreach (var typeName in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) {
 						if (typeName.Contains('=')) {
 							var xyz = typeName.Split('=', ',').Skip(1).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-							if (typeName.StartsWith("scale")) go.transform.localScale = new Vector3(xyz[0], xyz[1], xyz[2]);
+							if (typeName.StartsWith("layer")) go.layer = (int)xyz[0];
+							else if (typeName.StartsWith("scale")) go.transform.localScale = new Vector3(xyz[0], xyz[1], xyz[2]);
 							else go.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
 							continue;
 						}
