@@ -3,7 +3,8 @@
  * current level's map, puts the host on the selected motorcycle with the selected weapon, adds
  * the level's rivals and its boss, and plays. Completing the race stops it, moves to the next
  * level and counts the tasks that the result gives. A rocket picked up in a boss level is mounted
- * on the host's rider and its warhead sent at the boss.
+ * on the host's rider and its warhead sent at the boss. Treasures and boosts count toward the
+ * tasks, and the main camera rides behind the host.
  */
 using UnityEngine;
 
@@ -33,6 +34,11 @@ public class GameScene : SceneBase
 		ShopDataWeapon weapon = ShopManager.Instance.selectedWeapon;
 		host = MotorcycleHost.Create(motorcycle.template, motorcycle.level, map);
 		host.player.SetWeapon(weapon.template, weapon.level);
+		host.onAccelerate += OnAccelerate;
+		MapElementGem.onHostGetted = TaskManager.Instance.HitTreasure;
+		Camera camera = YHUtils.AddChild(new GameObject("Main Camera"), host.transform).AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.transform.localPosition = new Vector3(0, 3, -6);
 		map.InitPlayers(level.aiList);
 
 		if (level.boss != null) {
@@ -51,6 +57,13 @@ public class GameScene : SceneBase
 		Rocket rocket = other.GetComponentInParent<Rocket>().AppendToPlayer(host.player);
 		if (boss) {
 			boss.BeAttacked(rocket.warHead, host);
+		}
+	}
+
+	void OnAccelerate(bool accelerating)
+	{
+		if (accelerating) {
+			TaskManager.Instance.Accelerate();
 		}
 	}
 

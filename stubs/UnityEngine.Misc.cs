@@ -274,7 +274,7 @@ namespace UnityEngine
 
 		static Type FindType(string name)
 		{
-			return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => new[] { a.GetType(name), a.GetType("UnityEngine." + name), a.GetType("UnityEngine.UI." + name) })
+			return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => new[] { a.GetType(name), a.GetType("UnityEngine." + name), a.GetType("UnityEngine.UI." + name), a.GetType("DG.Tweening." + name) })
 				.FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
 		}
 	}
