@@ -249,7 +249,7 @@ namespace UnityEngine
 					var parts = line.Trim().Split(':');
 					var go = new GameObject(parts[0].Trim());
 					if (top == null) top = go;
-					else go.transform.SetParent(stack[depth - 1], false);
+					else go.transform.SetParent(stack[depth - 1].gameObject.transform, false);
 					stack.RemoveRange(depth, stack.Count - depth);
 					stack.Add(go.transform);
 					if (parts.Length < 2) continue;

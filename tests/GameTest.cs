@@ -17,6 +17,9 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", mPrefsFile);
+		foreach (var setting in new[] { "YH_CHANNEL", "YH_ANTI_ADDICTION", "YH_REAL_NAME_VERIFIED", "UNITY_WWW_HOSTS" }) {
+			Environment.SetEnvironmentVariable(setting, null);
+		}
 		PlayerPrefs.Reload();
 		Engine.Reset();
 		YHAPI.Recorder.calls.Clear();
