@@ -58,4 +58,14 @@ public class CombatTests : GameTest
 		Assert.False(host);
 		Assert.False(host.GetComponent<Rigidbody>());
 	}
+
+	[Fact]
+	public void ARivalJustBehindTheHostSprintsPastItsSpeed()
+	{
+		GameScene game = StartRace();
+		MotorcycleAI rival = Object.FindObjectOfType<MotorcycleAI>();
+		rival.transform.position = game.host.transform.position - new Vector3(0, 0, 2f);
+		Run(1f / 60f);
+		Assert.True(rival.mcf_max_rpm > game.host.attribute.mcf_max_rpm);
+	}
 }
