@@ -25,11 +25,25 @@ public abstract class GameTest : IDisposable
 		YHAPI.Recorder.calls.Clear();
 		GameApplication.StartupScene = string.Empty;
 		GameManager.Init();
+		ForgetManagers();
+	}
+
+	static void ForgetManagers()
+	{
 		foreach (var singleton in new[] { typeof(ThemeManager), typeof(ShopManager), typeof(TaskManager) }) {
 			foreach (var field in singleton.GetFields(BindingFlags.Static | BindingFlags.NonPublic)) {
 				if (field.FieldType == singleton) field.SetValue(null, null);
 			}
 		}
+	}
+
+	/// <summary>A new run on the same saved PlayerPrefs: the engine, the values in memory and the managers start over, then GameApplication.</summary>
+	protected static void Restart()
+	{
+		Engine.Reset();
+		PlayerPrefs.Reload();
+		ForgetManagers();
+		new GameObject("GameApplication").AddComponent<GameApplication>();
 	}
 
 	/// <summary>Runs the frame loop for the given seconds of game time at 60 frames a second.</summary>
