@@ -49,6 +49,7 @@ public class ProgressionTests : GameTest
 		Assert.Single(YHAPI.Recorder.calls, call => call.StartsWith("TrackEvent gt_equ_growup"));
 		Assert.Contains(YHAPI.Recorder.calls, call => call.StartsWith("TrackEvent gt_equ_get") && call.Contains("[method, gem]"));
 		PlayerPrefs.SetInt("selected_weapon_index", 2);
+		PlayerPrefs.Save();
 
 		Restart();
 		shop = ShopManager.Instance;
