@@ -9,6 +9,8 @@ GameScene shown = null;
 int playTimes = -1;
 
 Engine.onSceneLoaded += scene => Console.WriteLine("scene loaded: " + scene);
+MapElementWalker.onBeStriked = (walker, rider) => Console.WriteLine("a walker is struck");
+MapElementVehicle.onBeStriked = (vehicle, rider) => Console.WriteLine("a vehicle is struck");
 new GameObject("GameApplication").AddComponent<GameApplication>();
 
 for (int frame = 1; frame <= frames; frame++) {
@@ -19,12 +21,18 @@ for (int frame = 1; frame <= frames; frame++) {
 		shown = game;
 		playTimes = ThemeManager.Instance.playTimes;
 		Console.WriteLine("level: " + ThemeManager.Instance.currentLevel.key + " (play " + (playTimes + 1) + ")");
+		MapElementGem.onHostGetted += () => Console.WriteLine("host gets a gem");
+		game.host.onAccelerate += on => { if (on) Console.WriteLine("host boosts"); };
+		game.host.onBeAttacked += (host, by, combo) => Console.WriteLine("host is hit" + (by ? " by " + by.name : "") + ", HP " + host.HP);
+		game.map.onAIBeAttacked += (rival, by, combo) => Console.WriteLine("a rival is hit" + (by == game.host ? " by the host" : "") + ", HP " + rival.HP);
+		if (game.boss) game.boss.onDeath += () => Console.WriteLine("the boss is destroyed");
 	}
 	if (ThemeManager.Instance.playTimes != playTimes) {
 		playTimes = ThemeManager.Instance.playTimes;
 		Console.WriteLine("completed, rank " + (game.host.rank + 1) + "; next level: " + ThemeManager.Instance.currentLevel.key);
 	}
 	if (frame % 60 == 0 && game.host) {
-		Console.WriteLine(string.Format("t={0:0}s progress {1:P0} rank {2} HP {3}", Time.time, game.map.gameProgress, game.host.rank + 1, game.host.HP));
+		Console.WriteLine(string.Format("t={0:0}s progress {1:P0} rank {2} HP {3}", Time.time, game.map.gameProgress, game.host.rank + 1, game.host.HP)
+			+ (game.boss ? ", boss HP " + game.boss.HP : ""));
 	}
 }

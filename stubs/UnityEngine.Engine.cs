@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Unity engine's player loop: Engine.Tick(deltaTime) runs one frame (fixed steps
- * with FixedUpdate and rigidbody motion, Start, Update, coroutines, invokes, tweens, LateUpdate,
+ * with FixedUpdate, rigidbody motion and contacts, Start, Update, coroutines, invokes, tweens, LateUpdate,
  * then destroys and a requested scene load). The program that hosts the scripts calls it.
  */
 using System;
@@ -56,6 +56,7 @@ namespace UnityEngine
 				sFixedTime += Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
 				foreach (var body in Behaviours<Rigidbody>()) body.Step(Time.fixedDeltaTime);
+				Physics.Simulate();
 				foreach (var co in sCoroutines.ToArray()) {
 					if (co.waitFor is WaitForFixedUpdate) { co.waitFor = null; Step(co); }
 				}

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -35,7 +36,16 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Input { public static bool multiTouchEnabled = true; }
+	/// <summary>One pointer (the game turns multi-touch off), which the program that hosts the scripts sets with Pointer.</summary>
+	public static class Input
+	{
+		public static bool multiTouchEnabled = true;
+		static bool sHeld;
+		public static Vector3 mousePosition { get; private set; }
+		public static bool GetMouseButton(int button) { return button == 0 && sHeld; }
+		/// <summary>Holds the pointer down at that screen position, or releases it there.</summary>
+		public static void Pointer(bool held, Vector3 position) { sHeld = held; mousePosition = position; }
+	}
 
 	public static class Screen { public static int width = 1920, height = 1080; }
 
@@ -119,11 +129,17 @@ namespace UnityEngine
 		public int fullPathHash;
 	}
 
-	/// <summary>Keeps parameters and the current state of layer 0; it plays no clips.</summary>
+	/// <summary>
+	/// Keeps parameters and the current state of layer 0. A state that Play or CrossFade starts
+	/// returns to the starting state, drive, once its placeholder clip (one second) has played; a
+	/// CrossFade is in transition for its duration.
+	/// </summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> mParameters = new Dictionary<int, object>();
-		int mState = StringToHash("Base Layer.drive");
+		static readonly int sStartState = StringToHash("Base Layer.drive");
+		int mState = sStartState;
+		float mStateTime, mTransitionEnd;
 		public bool applyRootMotion;
 
 		public static int StringToHash(string name)
@@ -135,10 +151,15 @@ namespace UnityEngine
 			}
 		}
 
-		public void Play(string stateName) { mState = StringToHash("Base Layer." + stateName); }
-		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-		public bool IsInTransition(int layerIndex) { return false; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { fullPathHash = mState }; }
+		public void Play(string stateName) { mState = StringToHash("Base Layer." + stateName); mStateTime = Time.time; }
+		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); mTransitionEnd = Time.time + transitionDuration; }
+		public bool IsInTransition(int layerIndex) { return Time.time < mTransitionEnd; }
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			if (Time.time - mStateTime >= 1f) mState = sStartState;
+			return new AnimatorStateInfo { fullPathHash = mState };
+		}
 
 		public void SetFloat(int id, float value) { mParameters[id] = value; }
 		public void SetFloat(int id, float value, float dampTime, float deltaTime) { mParameters[id] = value; }
@@ -207,9 +228,12 @@ namespace UnityEngine
 	/// <summary>
 	/// Loads from the project's Resources folder (the Resources folder beside the program, or the
 	/// folder that the setting UNITY_RESOURCES names): a text asset from path.txt or path.json, a
-	/// blank texture, sprite or material for path.png/.jpg/.mat or any other path, and placeholder
+	/// blank texture, sprite or material where a placeholder file path.png, .mat ... lies (null where
+	/// none does, as in the engine), and placeholder
 	/// prefabs from path.prefab. A prefab file has one line an object, indented two spaces a level:
-	/// "name: Component Component ...", where "position=x,y,z" and "scale=x,y,z" set its transform and "layer=n" its layer.
+	/// "name: Component Component ...", where "position=x,y,z", "rotation=x,y,z" and "scale=x,y,z" set its
+	/// transform, "layer=n" its layer, and any other "field=value" that field of its last component
+	/// that has one (the collider's center and size, isTrigger=1, a rigidbody's drag ...).
 	/// </summary>
 	public static class Resources
 	{
@@ -227,7 +251,8 @@ namespace UnityEngine
 				}
 				return null;
 			}
-			if (typeof(T) == typeof(GameObject)) return null;
+			var dir = Path.GetDirectoryName(Path.Combine(root, path));
+			if (typeof(T) == typeof(GameObject) || !Directory.Exists(dir) || Directory.GetFiles(dir, Path.GetFileName(path) + ".*").Length == 0) return null;
 			var asset = (T)Activator.CreateInstance(typeof(T));
 			asset.name = Path.GetFileName(path);
 			return asset;
@@ -256,9 +281,12 @@ namespace UnityEngine
 					foreach (var typeName in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) {
 						if (typeName.Contains('=')) {
 							var xyz = typeName.Split('=', ',').Skip(1).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-							if (typeName.StartsWith("layer")) go.layer = (int)xyz[0];
-							else if (typeName.StartsWith("scale")) go.transform.localScale = new Vector3(xyz[0], xyz[1], xyz[2]);
-							else go.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
+							string key = typeName.Split('=')[0];
+							if (key == "layer") go.layer = (int)xyz[0];
+							else if (key == "scale") go.transform.localScale = new Vector3(xyz[0], xyz[1], xyz[2]);
+							else if (key == "rotation") go.transform.localRotation = Quaternion.Euler(xyz[0], xyz[1], xyz[2]);
+							else if (key == "position") go.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
+							else Set(go, key, xyz);
 							continue;
 						}
 						var type = FindType(typeName);
@@ -270,6 +298,16 @@ namespace UnityEngine
 				Engine.sInstantiating = false;
 			}
 			return top;
+		}
+
+		/// <summary>Sets the field of that name on the object's last component that has one: a number, a flag (0 or 1) or x,y,z.</summary>
+		static void Set(GameObject go, string key, float[] values)
+		{
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			var target = go.components.Last(c => c.GetType().GetField(key, all) != null);
+			var field = target.GetType().GetField(key, all);
+			object value = field.FieldType == typeof(bool) ? values[0] != 0f : field.FieldType == typeof(Vector3) ? new Vector3(values[0], values[1], values[2]) : (object)values[0];
+			field.SetValue(target, value);
 		}
 
 		static Type FindType(string name)

@@ -68,13 +68,15 @@ public static class YHUtils
 		return names.Aggregate(0, (mask, n) => mask | 1 << Array.IndexOf(sLayers, n));
 	}
 
-	/// <summary>The first canvas in the scene; one with its own UI camera is made when there is none.</summary>
+	/// <summary>The first canvas in the scene; one with a RectTransform and its own UI camera is made when there is none.</summary>
 	public static Canvas RootCanvas
 	{
 		get {
 			var canvas = UnityEngine.Object.FindObjectOfType<Canvas>();
 			if (canvas) return canvas;
-			canvas = new GameObject("Canvas").AddComponent<Canvas>();
+			var go = new GameObject("Canvas");
+			go.AddComponent<RectTransform>();
+			canvas = go.AddComponent<Canvas>();
 			canvas.worldCamera = AddChild(new GameObject("UICamera"), canvas.transform).AddComponent<Camera>();
 			return canvas;
 		}

@@ -16,20 +16,28 @@ public class BossTests : GameTest
 		bool dead = false;
 		boss.onDeath += () => dead = true;
 
-		Run(4.5f);
-		Assert.NotNull(Object.FindObjectOfType<BossCar.Grenade>());
+		int grenades = 0;
+		game.host.onBeAttacked += (host, by, combo) => grenades += by ? 0 : 1;
+		game.host.StartFever(60f);
 		for (int hp = 3; hp >= 0; hp--) {
-			Rocket rocket;
-			while (!(rocket = Object.FindObjectOfType<Rocket>())) {
+			Rocket rocket = null;
+			for (int i = 0; i < 100 && !(rocket = Object.FindObjectOfType<Rocket>()); i++) {
 				Run(0.1f);
 			}
-			game.host.SendMessage("OnTriggerEnter", rocket.GetComponent<Collider>());
-			Assert.Equal(game.host.player.rockectMountPoint, rocket.transform.parent);
-			Run(3f);
+			Collider pickup = rocket.GetComponent<Collider>();
+			game.host.targetX = pickup.transform.position.x;
+			for (int i = 0; i < 100 && pickup.enabled; i++) {
+				Run(0.1f);
+			}
+			Assert.Equal(game.host.player.rockectMountPoint, pickup.transform.parent);
+			for (int i = 0; i < 40 && boss && boss.HP > hp; i++) {
+				Run(0.1f);
+			}
 			Assert.Equal(hp, boss.HP);
 			Object.Destroy(rocket.gameObject);
 			Run(0.1f);
 		}
+		Assert.True(grenades > 0);
 		Assert.True(dead);
 		Assert.False(boss);
 	}

@@ -19,44 +19,40 @@ public class MapElementTests : GameTest
 
 		Run(2f);
 		Assert.True(gem.isRunning);
-		Run(5f);
+		Run(2f);
+		Assert.NotNull(Object.FindObjectOfType<MapElementJumpingPlatform>().rocket);
+		Run(3f);
 		Assert.False(gem);
 		Assert.True(balloon.isRunning);
-		Assert.NotNull(Object.FindObjectOfType<MapElementJumpingPlatform>().rocket);
 		Assert.False(Object.FindObjectOfType<MapElementObstacle>().GetComponentInChildren<Collider>().isTrigger);
 	}
 
 	[Fact]
-	public void TheHostCollectsTheGemKnocksDownTheWalkerAndWrecksTheVehicle()
+	public void InTheRaceTheHostMeetsTheGemTheAcceleratorTheWalkerTheVehicle()
 	{
-		GameWorldMap map = new GameObject("map").AddComponent<GameWorldMap>();
-		map.Serialize("Levels/level1", false);
-		MotorcycleHost host = MotorcycleHost.Create(MotorcycleTemplate.Tem("street"), 1, map);
-		Collider body = host.GetComponentsInChildren<Collider>().First(c => c.name == "body");
-		foreach (MapElement element in map.mapElementsNode.GetComponentsInChildren<MapElement>()) {
-			if (element.type == MapElementType.Gem || element.type == MapElementType.Walker || element.type == MapElementType.Vehicle) {
-				element.Enter();
-			}
-		}
-		bool got = false;
-		MapElementGem.onHostGetted = () => got = true;
-		MapElementGem gem = Object.FindObjectOfType<MapElementGem>();
-		gem.SendMessage("OnTriggerEnter", body);
-		gem.SendMessage("OnTriggerEnter", body);
-		Assert.True(got);
-		Assert.False(gem.isRunning);
-		Assert.False(gem.GetComponent<Collider>().enabled);
+		GameApplication.StartupScene = "GameScene";
+		new GameObject("GameApplication").AddComponent<GameApplication>();
+		Run(0.2f);
+		MotorcycleHost host = Object.FindObjectOfType<GameScene>().host;
+		int gems = 0, boosts = 0;
+		MapElementGem.onHostGetted += () => gems++;
+		host.onAccelerate += on => boosts += on ? 1 : 0;
+		Run(3.5f);
+		Assert.Equal(1, gems);
+		Assert.Equal(1, boosts);
 
 		MapElementWalker walker = Object.FindObjectOfType<MapElementWalker>();
-		host.mainRigidbody.velocity = (walker.transform.position - host.transform.position).normalized * 10f;
-		walker.SendMessage("OnTriggerEnter", body);
+		host.transform.position = walker.transform.position - new Vector3(0, 0, 3);
+		host.targetX = walker.transform.position.x;
+		Run(0.5f);
 		Assert.False(walker.isRunning);
-		Assert.True(host.mainRigidbody.velocity.magnitude < 10f);
 
 		MapElementVehicle truck = Object.FindObjectOfType<MapElementVehicle>();
-		truck.SendMessage("OnCollisionEnter", new Collision { gameObject = host.gameObject });
-		Run(0.1f);
+		Transform part = truck.transform.GetChild(0);
+		host.transform.position = truck.transform.position - new Vector3(0, 0, 4);
+		host.targetX = truck.transform.position.x;
+		Run(0.5f);
 		Assert.False(truck);
-		Assert.NotNull(GameObject.Find("body").GetComponent<Rigidbody>());
+		Assert.NotNull(part.GetComponent<Rigidbody>());
 	}
 }
