@@ -7,6 +7,8 @@ using UnityEngine;
 int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
 GameScene shown = null;
 int playTimes = -1;
+float pointerX = Screen.width / 2;
+Collider[] found = new Collider[1];
 
 Engine.onSceneLoaded += scene => Console.WriteLine("scene loaded: " + scene);
 MapElementWalker.onBeStriked = (walker, rider) => Console.WriteLine("a walker is struck");
@@ -27,6 +29,16 @@ for (int frame = 1; frame <= frames; frame++) {
 		game.map.onAIBeAttacked += (rival, by, combo) => Console.WriteLine("a rival is hit" + (by == game.host ? " by the host" : "") + ", HP " + rival.HP);
 		if (game.boss) game.boss.onDeath += () => Console.WriteLine("the boss is destroyed");
 	}
+	// Plays as a user would on a boss level: the held pointer drags the host's target a lane aside from a grenade
+	// coming at it, else over a rocket pickup ahead.
+	float? target = null;
+	if (game.host && Physics.OverlapSphereNonAlloc(game.host.transform.position + Vector3.forward * 8, 8, found, YHUtils.NameToLayer("Grenade")) > 0) {
+		target = game.host.transform.position.x + (found[0].transform.position.x < game.host.transform.position.x ? 2 : -2);
+	} else if (game.host && Physics.OverlapSphereNonAlloc(game.host.transform.position + Vector3.forward * 30, 30, found, YHUtils.NameToLayer("Rocket")) > 0) {
+		target = found[0].transform.position.x;
+	}
+	if (target.HasValue) pointerX += (target.Value - game.host.targetX) * Screen.width / 8f;
+	Input.Pointer(target.HasValue, new Vector3(pointerX, Screen.height / 2));
 	if (ThemeManager.Instance.playTimes != playTimes) {
 		playTimes = ThemeManager.Instance.playTimes;
 		Console.WriteLine("completed, rank " + (game.host.rank + 1) + "; next level: " + ThemeManager.Instance.currentLevel.key);
