@@ -179,7 +179,7 @@ namespace UnityEngine
 		public bool isPlaying;
 	}
 
-	/// <summary>A camera with a viewport of Screen's aspect; orthographic size is half its height.</summary>
+	/// <summary>A camera with a viewport of Screen's aspect; orthographic size is half its height. Its view takes the transform's position and rotation, not its scale.</summary>
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
@@ -193,12 +193,12 @@ namespace UnityEngine
 
 		public Vector3 ViewportToWorldPoint(Vector3 p)
 		{
-			return transform.TransformPoint(new Vector3((p.x * 2f - 1f) * orthographicSize * aspect, (p.y * 2f - 1f) * orthographicSize, p.z) * 1f);
+			return transform.position + transform.rotation * new Vector3((p.x * 2f - 1f) * orthographicSize * aspect, (p.y * 2f - 1f) * orthographicSize, p.z);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
-			var local = transform.InverseTransformPoint(p);
+			var local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
 			return new Vector3((local.x / (orthographicSize * aspect) + 1f) * 0.5f * Screen.width, (local.y / orthographicSize + 1f) * 0.5f * Screen.height, local.z);
 		}
 

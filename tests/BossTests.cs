@@ -3,21 +3,35 @@ using Xunit;
 
 public class BossTests : GameTest
 {
-	[Fact]
-	public void TheCarBossThrowsGrenadesAndFallsToFourRocketsPickedUpInTheRace()
+	static GameScene StartCarBossRace()
 	{
-		PlayerPrefs.SetInt("gamePlayTimes", 1);
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.2f);
-		GameScene game = Object.FindObjectOfType<GameScene>();
+		GameScene game = StartRace(1);
 		Assert.IsType<BossCar>(game.boss);
+		return game;
+	}
+
+	[Fact]
+	public void TheCarBossesGrenadesHitAHostThatKeepsItsLine()
+	{
+		GameScene game = StartCarBossRace();
+		for (MotorcycleAI rival; rival = Object.FindObjectOfType<MotorcycleAI>();) {
+			Object.DestroyImmediate(rival.gameObject);
+		}
+		int grenades = 0;
+		game.host.onBeAttacked += (host, by, combo) => grenades += by ? 0 : 1;
+		for (int i = 0; i < 100 && grenades == 0; i++) {
+			Run(0.1f);
+		}
+		Assert.Equal(1, grenades);
+	}
+
+	[Fact]
+	public void TheCarBossFallsToFourRocketsPickedUpInTheRace()
+	{
+		GameScene game = StartCarBossRace();
 		Boss boss = game.boss;
 		bool dead = false;
 		boss.onDeath += () => dead = true;
-
-		int grenades = 0;
-		game.host.onBeAttacked += (host, by, combo) => grenades += by ? 0 : 1;
 		game.host.StartFever(60f);
 		for (int hp = 3; hp >= 0; hp--) {
 			Rocket rocket = null;
@@ -37,7 +51,6 @@ public class BossTests : GameTest
 			Object.Destroy(rocket.gameObject);
 			Run(0.1f);
 		}
-		Assert.True(grenades > 0);
 		Assert.True(dead);
 		Assert.False(boss);
 	}

@@ -3,32 +3,33 @@ using Xunit;
 
 public class CombatTests : GameTest
 {
-	static GameScene StartRace()
+	[Fact]
+	public void TheHostsFistHitsARivalAlongsideAgainAndAgainUntilItDies()
 	{
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.5f);
-		return Object.FindObjectOfType<GameScene>();
+		MotorcycleHost host = StartRace().host;
+		MotorcycleAI rival = Object.FindObjectOfType<MotorcycleAI>();
+		Transform chassis = rival.transform.Find("chassis");
+		int hits = 0;
+		rival.onBeAttacked += (sender, by, combo) => hits += by == host ? 1 : 0;
+		for (int i = 0; i < 30 && rival; i++) {
+			rival.transform.position = host.transform.position + new Vector3(1f, 0, 0);
+			Run(0.5f);
+		}
+		Assert.False(rival);
+		Assert.True(hits > 1);
+		Assert.NotNull(chassis.GetComponent<Rigidbody>());
 	}
 
 	[Fact]
-	public void TheHostShootsARivalUntilItDies()
+	public void ABoostWearsOff()
 	{
-		GameScene game = StartRace();
-		MotorcycleAI rival = Object.FindObjectOfType<MotorcycleAI>();
-		game.host.player.SetWeapon(WeaponTemplate.Tem("pistol"), 1);
-		int hp = rival.HP;
-		game.host.Attack(rival);
-		Run(1.5f);
-		Assert.True(rival.HP < hp);
-		while (rival.HP > 0) {
-			game.host.Attack(rival);
-			Run(1.5f);
-		}
-		Transform chassis = rival.transform.Find("chassis");
-		Run(0.1f);
-		Assert.False(rival);
-		Assert.NotNull(chassis.GetComponent<Rigidbody>());
+		MotorcycleHost host = StartRace().host;
+		Run(0.5f);
+		host.StartAccelerate(0.5f);
+		Run(0.6f);
+		float boosted = host.mainRigidbody.velocity.z;
+		Run(0.8f);
+		Assert.True(host.mainRigidbody.velocity.z < boosted - 1f);
 	}
 
 	[Fact]

@@ -46,6 +46,16 @@ public abstract class GameTest : IDisposable
 		new GameObject("GameApplication").AddComponent<GameApplication>();
 	}
 
+	/// <summary>Starts the game scene on the level that many plays reach, as the start does, and runs its first frames.</summary>
+	protected static GameScene StartRace(int playTimes = 0)
+	{
+		PlayerPrefs.SetInt("gamePlayTimes", playTimes);
+		GameApplication.StartupScene = "GameScene";
+		new GameObject("GameApplication").AddComponent<GameApplication>();
+		Run(0.2f);
+		return UnityEngine.Object.FindObjectOfType<GameScene>();
+	}
+
 	/// <summary>Runs the frame loop for the given seconds of game time at 60 frames a second.</summary>
 	protected static void Run(float seconds)
 	{

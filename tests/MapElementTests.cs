@@ -7,10 +7,7 @@ public class MapElementTests : GameTest
 	[Fact]
 	public void EveryElementTypeLoadsFromTheLevelAndEntersAsTheHostNears()
 	{
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.2f);
-		GameScene game = Object.FindObjectOfType<GameScene>();
+		GameScene game = StartRace();
 		MapElement[] elements = game.map.mapElementsNode.GetComponentsInChildren<MapElement>();
 		Assert.Equal(System.Enum.GetValues(typeof(MapElementType)).Length - 1, elements.Select(e => e.type).Distinct().Count());
 		MapElementGem gem = Object.FindObjectOfType<MapElementGem>();
@@ -30,10 +27,7 @@ public class MapElementTests : GameTest
 	[Fact]
 	public void InTheRaceTheHostMeetsTheGemTheAcceleratorTheWalkerTheVehicle()
 	{
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.2f);
-		MotorcycleHost host = Object.FindObjectOfType<GameScene>().host;
+		MotorcycleHost host = StartRace().host;
 		int gems = 0, boosts = 0;
 		MapElementGem.onHostGetted += () => gems++;
 		host.onAccelerate += on => boosts += on ? 1 : 0;

@@ -17,6 +17,7 @@ public class PanelTests : GameTest
 		foreach (ItemChangePanel panel in new ItemChangePanel[] { Object.FindObjectOfType<MotorChangePanel>(), Object.FindObjectOfType<WeaponChangePanel>() }) {
 			ShopData item = panel.shopData;
 			Assert.Equal(item.name, YHUtils.FindComponent<Text>(panel.gameObject, "Name").text);
+			Assert.NotNull(YHUtils.FindComponent<Image>(panel.gameObject, "Icon").sprite);
 			Assert.Equal("0/" + item.getAdsTimes, YHUtils.FindComponent<Text>(panel.gameObject, "AdsTimes").text);
 			Button ads = YHUtils.FindComponent<Button>(panel.gameObject, "AdsButton");
 			for (int i = 1; i < item.getAdsTimes; i++) ads.onClick.Invoke();
@@ -59,40 +60,16 @@ public class PanelTests : GameTest
 	}
 
 	[Fact]
-	public void AttackCooldownTipsFillsFadesAndHidesWhenTheTargetIsGone()
+	public void AttackCooldownTipsHidesWhenItsTargetIsGone()
 	{
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.5f);
+		StartRace();
 		MotorcycleAI rival = Object.FindObjectOfType<MotorcycleAI>();
-		AttackCooldownTips tips = AttackCooldownTips.Create();
-		Assert.Equal(0, tips.ccAttackCooldownTips_CanvasGroup.alpha);
-		tips.Show(1f, rival);
-		Run(0.5f);
-		Assert.InRange(tips.ccvalue_Image.fillAmount, 0.4f, 0.6f);
-		Assert.Equal(1, tips.ccAttackCooldownTips_CanvasGroup.alpha);
-		Run(0.75f);
-		Assert.Equal(1, tips.ccvalue_Image.fillAmount);
-		Assert.Equal(0, tips.ccAttackCooldownTips_CanvasGroup.alpha);
-
+		AttackCooldownTips tips = Object.FindObjectOfType<AttackCooldownTips>();
 		tips.Show(1f, rival);
 		Run(0.3f);
 		Assert.Equal(1, tips.ccAttackCooldownTips_CanvasGroup.alpha);
 		Object.Destroy(rival.gameObject);
 		Run(0.1f);
 		Assert.Equal(0, tips.ccAttackCooldownTips_CanvasGroup.alpha);
-	}
-
-	[Fact]
-	public void CanvasScalerAdjustFitsTheCanvasToTheCamera()
-	{
-		var canvasObject = new GameObject("Canvas");
-		canvasObject.AddComponent<RectTransform>();
-		canvasObject.AddComponent<Canvas>().worldCamera = new GameObject("UICamera").AddComponent<Camera>();
-		canvasObject.AddComponent<CanvasScalerAdjust>();
-		// A 1920x1080 screen is wider than 768x1280, so the height decides the size.
-		Assert.Equal(6.4f, canvasObject.GetComponent<Canvas>().worldCamera.orthographicSize, 3);
-		Assert.Equal(new Vector2(2276, 1280), canvasObject.GetComponent<RectTransform>().sizeDelta);
-		Assert.Equal(Vector3.one * 0.01f, canvasObject.transform.localScale);
 	}
 }

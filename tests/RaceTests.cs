@@ -3,14 +3,6 @@ using Xunit;
 
 public class RaceTests : GameTest
 {
-	static GameScene StartRace()
-	{
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.2f);
-		return Object.FindObjectOfType<GameScene>();
-	}
-
 	[Fact]
 	public void TheHostPassesTheTerminalAndTheNextLevelFollows()
 	{

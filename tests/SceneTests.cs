@@ -3,14 +3,6 @@ using Xunit;
 
 public class SceneTests : GameTest
 {
-	static GameScene StartRace()
-	{
-		GameApplication.StartupScene = "GameScene";
-		new GameObject("GameApplication").AddComponent<GameApplication>();
-		Run(0.2f);
-		return Object.FindObjectOfType<GameScene>();
-	}
-
 	[Fact]
 	public void AHeldPointerMovedAQuarterOfTheScreenSteersTheHostTwoUnitsAndTheWallStopsIt()
 	{
@@ -51,8 +43,7 @@ public class SceneTests : GameTest
 	[Fact]
 	public void APlatformsRocketIsMountedOnTheHostAndSentAtTheBoss()
 	{
-		PlayerPrefs.SetInt("gamePlayTimes", 1);
-		GameScene game = StartRace();
+		GameScene game = StartRace(1);
 		// The boss level has no platform of its own, so one is placed ahead as the map places one.
 		MapElementJumpingPlatform platform = YHUtils.Instantiate("Entities/MapElement/Accelerator/jumpingplatform", game.map.mapElementsNode).GetComponent<MapElementJumpingPlatform>();
 		platform.transform.localPosition = new Vector3(0, 0, 20);
@@ -88,6 +79,9 @@ public class SceneTests : GameTest
 	{
 		StartRace();
 		Canvas canvas = YHUtils.RootCanvas;
+		// A 1920x1080 screen is wider than 768x1280, so the height decides the size.
+		Assert.Equal(6.4f, canvas.worldCamera.orthographicSize, 3);
+		Assert.Equal(new Vector2(2276, 1280), canvas.GetComponent<RectTransform>().sizeDelta);
 		Assert.Equal(Vector3.one * 0.01f, canvas.transform.localScale);
 		GameObject dot = canvas.GetComponentInChildren<GameSceneSigninButton>().transform.GetChild(0).gameObject;
 		Assert.True(dot.activeSelf);
