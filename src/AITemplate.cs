@@ -4,15 +4,11 @@ using System.Collections.Generic;
 public class AITemplate : TemplateTable<AITemplate>
 {
 	public List<MotorcycleTemplate> motorList;
-	public MotorcycleTemplate motor;
 	public int motorLevel;
 	public List<WeaponTemplate> weaponList;
-	public WeaponTemplate weapon;
 	public int weaponLevel;
 	public List<HatTemplate> hatList;
-	public HatTemplate hat;
 	public List<SuitTemplate> suitList;
-	public SuitTemplate suit;
 	public float radarCastDistance;
 	public float pursuitDistance;
 	public float pursuitWidth;
@@ -26,15 +22,11 @@ public class AITemplate : TemplateTable<AITemplate>
 	protected override void Serialize(string[] values)
 	{
 		motorList = Refs(values[1], MotorcycleTemplate.Tem);
-		motor = First(motorList);
 		motorLevel = Int(values[2]);
 		weaponList = Refs(values[3], WeaponTemplate.Tem);
-		weapon = First(weaponList);
 		weaponLevel = Int(values[4]);
 		hatList = Refs(values[5], HatTemplate.Tem);
-		hat = First(hatList);
 		suitList = Refs(values[6], SuitTemplate.Tem);
-		suit = First(suitList);
 		radarCastDistance = Float(values[7]);
 		pursuitDistance = Float(values[8]);
 		pursuitWidth = Float(values[9]);

@@ -9,7 +9,6 @@ public class BossTemplate : TemplateTable<BossTemplate>
 	public float halfRoadWidth;
 	public float driveHeight;
 	public List<BossAttributeTemplate> attributeList;
-	public BossAttributeTemplate attribute;
 
 	protected override void Serialize(string[] values)
 	{
@@ -19,7 +18,6 @@ public class BossTemplate : TemplateTable<BossTemplate>
 		halfRoadWidth = Float(values[4]);
 		driveHeight = Float(values[5]);
 		attributeList = Refs(values[6], BossAttributeTemplate.Tem);
-		attribute = First(attributeList);
 	}
 }
 

@@ -13,7 +13,7 @@ public static class ConfigManager
 	/// <summary>Turns the language picked from the system into the one the text tables are read in.</summary>
 	public static event Func<string, string> onLanguageConvert;
 
-	public static string language { get; private set; }
+	static string sLanguage;
 
 	public static void Initialize()
 	{
@@ -23,9 +23,9 @@ public static class ConfigManager
 		sInitialized = true;
 
 		SystemLanguage system = Application.systemLanguage;
-		language = system == SystemLanguage.Chinese || system == SystemLanguage.ChineseSimplified || system == SystemLanguage.ChineseTraditional ? "chinese" : "english";
+		sLanguage = system == SystemLanguage.Chinese || system == SystemLanguage.ChineseSimplified || system == SystemLanguage.ChineseTraditional ? "chinese" : "english";
 		if (onLanguageConvert != null) {
-			language = onLanguageConvert(language);
+			sLanguage = onLanguageConvert(sLanguage);
 		}
 
 		StringTemplate.SetSerializeCsv(Load("StringTemplate"));
@@ -51,7 +51,7 @@ public static class ConfigManager
 
 	static string Load(string table)
 	{
-		TextAsset asset = Resources.Load<TextAsset>("Config/" + language + "/" + table) ?? Resources.Load<TextAsset>("Config/" + table);
+		TextAsset asset = Resources.Load<TextAsset>("Config/" + sLanguage + "/" + table) ?? Resources.Load<TextAsset>("Config/" + table);
 		return asset.text.Replace("\r", string.Empty).Replace("\n", string.Empty);
 	}
 }

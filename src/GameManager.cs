@@ -104,22 +104,6 @@ public static class GameManager
 		get { return nowTime >= long.Parse(PlayerPrefs.GetString("nextSigninTime", "0")); }
 	}
 
-	/// <summary>Gives the gems of the next sign-in day while sign-in is allowed and days remain.</summary>
-	public static void Signin()
-	{
-		List<SigninTemplate> days = SigninTemplate.Lis();
-		if (!canSignin || signinTimes >= days.Count) {
-			return;
-		}
-		gem += days[signinTimes].gem;
-		PlayerPrefs.SetInt("signinTimes", signinTimes + 1);
-		PlayerPrefs.SetString("nextSigninTime", nextDay00Time.ToString());
-		PlayerPrefs.Save();
-		if (onSignin != null) {
-			onSignin();
-		}
-	}
-
 	public static void ShowBanner()
 	{
 		GameApplication.Instance.ShowBanner();

@@ -5,16 +5,12 @@ public class LevelTemplate : TemplateTable<LevelTemplate>
 {
 	public string mapPath;
 	public List<AITemplate> aiList;
-	public AITemplate ai;
-	public List<BossTemplate> bossList;
 	public BossTemplate boss;
 
 	protected override void Serialize(string[] values)
 	{
 		mapPath = values[1];
 		aiList = Refs(values[2], AITemplate.Tem);
-		ai = First(aiList);
-		bossList = Refs(values[3], BossTemplate.Tem);
-		boss = First(bossList);
+		boss = First(Refs(values[3], BossTemplate.Tem));
 	}
 }

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 /// <summary>A motorcycle of the shop: how it is got, its prefab, its capacity and its upgrade levels.</summary>
 public class MotorcycleTemplate : TemplateTable<MotorcycleTemplate>
 {
-	public List<StringTemplate> nameList;
 	public StringTemplate name;
-	public List<QualityTemplate> qualityList;
 	public QualityTemplate quality;
 	public int unlockLevel;
 	public string getIAP;
@@ -17,14 +15,11 @@ public class MotorcycleTemplate : TemplateTable<MotorcycleTemplate>
 	public MotorCapacity capacity;
 	public float capacityDuration;
 	public List<MotorcycleAttributeTemplate> attributeList;
-	public MotorcycleAttributeTemplate attribute;
 
 	protected override void Serialize(string[] values)
 	{
-		nameList = Refs(values[1], StringTemplate.Tem);
-		name = First(nameList);
-		qualityList = Refs(values[2], QualityTemplate.Tem);
-		quality = First(qualityList);
+		name = First(Refs(values[1], StringTemplate.Tem));
+		quality = First(Refs(values[2], QualityTemplate.Tem));
 		unlockLevel = Int(values[3]);
 		getIAP = values[4];
 		getGemPrice = Int(values[5]);
@@ -35,7 +30,6 @@ public class MotorcycleTemplate : TemplateTable<MotorcycleTemplate>
 		System.Enum.TryParse(values[10], out capacity);
 		capacityDuration = Float(values[11]);
 		attributeList = Refs(values[12], MotorcycleAttributeTemplate.Tem);
-		attribute = First(attributeList);
 	}
 }
 

@@ -1,10 +1,7 @@
-/// <summary>One sign-in day and the gems it gives.</summary>
+/// <summary>One sign-in day.</summary>
 public class SigninTemplate : TemplateTable<SigninTemplate>
 {
-	public int gem;
-
 	protected override void Serialize(string[] values)
 	{
-		gem = Int(values[1]);
 	}
 }

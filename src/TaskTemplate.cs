@@ -5,15 +5,13 @@ public class TaskTemplate : TemplateTable<TaskTemplate>
 {
 	public TaskType type;
 	public int value;
-	public List<StringTemplate> descriptionList;
 	public StringTemplate description;
 
 	protected override void Serialize(string[] values)
 	{
 		System.Enum.TryParse(values[1], out type);
 		value = Int(values[2]);
-		descriptionList = Refs(values[3], StringTemplate.Tem);
-		description = First(descriptionList);
+		description = First(Refs(values[3], StringTemplate.Tem));
 	}
 }
 

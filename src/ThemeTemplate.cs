@@ -4,7 +4,6 @@ using System.Collections.Generic;
 public class ThemeTemplate : TemplateTable<ThemeTemplate>
 {
 	public List<LevelTemplate> levelList;
-	public LevelTemplate level;
 	public string skybox;
 	public int fogR;
 	public int fogG;
@@ -14,7 +13,6 @@ public class ThemeTemplate : TemplateTable<ThemeTemplate>
 	protected override void Serialize(string[] values)
 	{
 		levelList = Refs(values[1], LevelTemplate.Tem);
-		level = First(levelList);
 		skybox = values[2];
 		fogR = Int(values[3]);
 		fogG = Int(values[4]);

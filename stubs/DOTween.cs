@@ -133,13 +133,6 @@ namespace DG.Tweening
 	}
 }
 
-namespace DG.Tweening.Core
-{
-	/// <summary>The ease function form DOTween's core declares.</summary>
-	public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
-}
-
-namespace DG.Tweening.Core.Enums
-{
-	public enum UpdateMode { Update, Goto, IgnoreOnUpdate, IgnoreOnComplete }
-}
+// The scripts' using lines name these namespaces; nothing in them is called.
+namespace DG.Tweening.Core { class Names { } }
+namespace DG.Tweening.Core.Enums { class Names { } }

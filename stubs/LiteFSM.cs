@@ -24,7 +24,7 @@ namespace ALVOFEN
 		readonly Dictionary<string, LiteFSMState> mStates = new Dictionary<string, LiteFSMState>();
 		string mNext;
 
-		public LiteFSMState CurrentState { get; private set; }
+		LiteFSMState CurrentState;
 
 		public void Add(string name, Action<LiteFSMState> enter, Action<LiteFSMState> update, Action<LiteFSMState> exit)
 		{

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the SampleSound2D audio player library: plays nothing. It resolves a sound key to
  * a clip through the OnKey2Audio delegates the game sets, keeps one AudioSource an effect key that
- * is playing until stopped, and records what was asked to play.
+ * is playing until stopped.
  */
 using System;
 using System.Collections.Generic;
@@ -16,9 +16,6 @@ public static class SampleSound2D
 	/// <summary>Resolves a key to a clip path, where no volume is wanted.</summary>
 	public static Func<string, string> OnKey2AudioNoParam;
 
-	/// <summary>"effect key clip" or "background key clip", in order.</summary>
-	public static readonly List<string> played = new List<string>();
-	public static string background { get; private set; }
 
 	static GameObject sRoot;
 	static readonly Dictionary<string, AudioSource> sEffects = new Dictionary<string, AudioSource>();
@@ -28,7 +25,6 @@ public static class SampleSound2D
 		float volume = 1f;
 		string clip = OnKey2Audio != null ? OnKey2Audio(key, out volume) : key;
 		if (string.IsNullOrEmpty(clip)) return null;
-		played.Add("effect " + key + " " + clip);
 		if (!sRoot) {
 			sRoot = new GameObject("SampleSound2D");
 			UnityEngine.Object.DontDestroyOnLoad(sRoot);
@@ -54,8 +50,6 @@ public static class SampleSound2D
 
 	public static void PlayBackground(string key)
 	{
-		string clip = OnKey2AudioNoParam != null ? OnKey2AudioNoParam(key) : key;
-		background = clip;
-		played.Add("background " + key + " " + clip);
+		if (OnKey2AudioNoParam != null) OnKey2AudioNoParam(key);
 	}
 }

@@ -65,7 +65,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return mActive; } }
 		public bool activeInHierarchy { get { return mActive && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
@@ -96,7 +95,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -124,7 +122,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public bool CompareTag(string value) { return tag == value; }
 
 		/// <summary>
 		/// Calls the named method on every behaviour of this object (how the engine delivers
@@ -155,12 +152,9 @@ namespace UnityEngine
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public bool CompareTag(string value) { return gameObject.CompareTag(value); }
 		public void SendMessage(string method, object value = null) { gameObject.SendMessage(method, value); }
 	}
 
@@ -176,7 +170,6 @@ namespace UnityEngine
 				if (gameObject.activeInHierarchy) Engine.Call(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return mEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class Coroutine
@@ -204,9 +197,7 @@ namespace UnityEngine
 
 		public void Invoke(string method, float time) { Engine.sInvokes.Add(new Engine.Invocation(this, method, Time.time + time, -1f)); }
 		public void InvokeRepeating(string method, float time, float rate) { Engine.sInvokes.Add(new Engine.Invocation(this, method, Time.time + time, rate)); }
-		public void CancelInvoke() { Engine.sInvokes.RemoveAll(i => i.target == this); }
 		public void CancelInvoke(string method) { Engine.sInvokes.RemoveAll(i => i.target == this && i.method == method); }
-		public bool IsInvoking(string method) { return Engine.sInvokes.Any(i => i.target == this && i.method == method); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -305,18 +296,13 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
-		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint(p); }
-		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint(p); }
 		public void LookAt(Vector3 target) { forward = target - position; }
 		public void LookAt(Transform target) { LookAt(target.position); }
-		public void Translate(Vector3 v) { localPosition += v; }
 	}
 
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta;
-		public Vector2 anchoredPosition;
 	}
 }

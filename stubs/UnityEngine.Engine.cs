@@ -40,7 +40,7 @@ namespace UnityEngine
 			GameObject.sRoots.Clear();
 			sCoroutines.Clear(); sInvokes.Clear(); sDestroys.Clear();
 			sSceneToLoad = null;
-			Time.time = 0f; Time.frameCount = 0; Time.timeScale = 1f;
+			Time.time = 0f; Time.timeScale = 1f;
 			sFixedTime = 0f;
 			onTween = null; onSceneLoaded = null;
 			onReset?.Invoke();
@@ -48,10 +48,8 @@ namespace UnityEngine
 
 		public static void Tick(float deltaTime)
 		{
-			Time.unscaledDeltaTime = deltaTime;
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			while (sFixedTime + Time.fixedDeltaTime <= Time.time) {
 				sFixedTime += Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
@@ -217,10 +215,9 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledDeltaTime;
+		public static float time, deltaTime;
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
-		public static int frameCount;
 	}
 
 	public class YieldInstruction { }

@@ -14,17 +14,14 @@ namespace UnityEngine
 {
 	public class HideInInspector : Attribute { }
 	public class ExecuteInEditMode : Attribute { }
-	public class SerializeField : Attribute { }
 	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
 	public static class Debug
 	{
-		public static readonly List<string> errors = new List<string>();
-		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogError(object message) { errors.Add(message.ToString()); Console.Error.WriteLine(message); }
+		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 
-	public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English, Unknown }
+	public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English }
 
 	public static class Application
 	{
@@ -70,7 +67,6 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string name, float value) { sGlobals[name] = value; }
 		public static void SetGlobalTexture(string name, Texture value) { sGlobals[name] = value; }
 		public static Texture GetGlobalTexture(string name) { return sGlobals.TryGetValue(name, out var t) ? t as Texture : null; }
-		public static float GetGlobalFloat(string name) { return sGlobals.TryGetValue(name, out var f) && f is float v ? v : 0f; }
 		public static void DisableKeyword(string keyword) { sGlobals.Remove(keyword); }
 	}
 
@@ -101,10 +97,9 @@ namespace UnityEngine
 			set { while (mPositions.Count < value) mPositions.Add(Vector3.zero); if (mPositions.Count > value) mPositions.RemoveRange(value, mPositions.Count - value); }
 		}
 		public void SetPosition(int index, Vector3 position) { mPositions[index] = position; }
-		public Vector3 GetPosition(int index) { return mPositions[index]; }
 	}
 
-	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+	public enum ParticleSystemStopBehavior { StopEmitting }
 
 	public enum ParticleSystemSimulationSpace { Local, World, Custom }
 
@@ -117,12 +112,11 @@ namespace UnityEngine
 		}
 
 		public MainModule main { get; } = new MainModule();
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop(bool withChildren = true, ParticleSystemStopBehavior behavior = ParticleSystemStopBehavior.StopEmitting) { isPlaying = false; }
+		public void Play() { }
+		public void Stop(bool withChildren = true, ParticleSystemStopBehavior behavior = ParticleSystemStopBehavior.StopEmitting) { }
 	}
 
-	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+	public enum AvatarIKGoal { LeftHand, RightHand }
 
 	public struct AnimatorStateInfo
 	{
@@ -163,7 +157,6 @@ namespace UnityEngine
 
 		public void SetFloat(int id, float value) { mParameters[id] = value; }
 		public void SetFloat(int id, float value, float dampTime, float deltaTime) { mParameters[id] = value; }
-		public float GetFloat(int id) { return mParameters.TryGetValue(id, out var v) ? (float)v : 0f; }
 		public void SetBool(int id, bool value) { mParameters[id] = value; }
 		public bool GetBool(int id) { return mParameters.TryGetValue(id, out var v) && (bool)v; }
 
@@ -186,7 +179,7 @@ namespace UnityEngine
 
 		public static Camera main
 		{
-			get { return GameObject.All().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera")).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c); }
+			get { return GameObject.All().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c); }
 		}
 
 		float aspect { get { return (float)Screen.width / Screen.height; } }
@@ -218,12 +211,7 @@ namespace UnityEngine
 		public float alpha = 1f;
 	}
 
-	public class CanvasRenderer : Component
-	{
-		public float alpha = 1f;
-		public void SetAlpha(float value) { alpha = value; }
-		public float GetAlpha() { return alpha; }
-	}
+	public class CanvasRenderer : Component { }
 
 	/// <summary>
 	/// Loads from the project's Resources folder (the Resources folder beside the program, or the
@@ -341,8 +329,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { values[key] = value.ToString(); }
 		public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 		public static void Save() { File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(values)); }
 		/// <summary>Drops the values held in memory, so the next read loads the file again (a new run).</summary>
 		public static void Reload() { sValues = null; }
@@ -384,7 +370,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return mRequest.IsCompleted; } }
 		public override bool keepWaiting { get { return !mRequest.IsCompleted; } }
 	}
 }

@@ -11,17 +11,13 @@ namespace UnityEngine.Events
 	{
 		readonly List<Action> mListeners = new List<Action>();
 		public void AddListener(Action call) { mListeners.Add(call); }
-		public void RemoveAllListeners() { mListeners.Clear(); }
 		public void Invoke() { foreach (var l in mListeners.ToArray()) l(); }
 	}
 }
 
 namespace UnityEngine.UI
 {
-	public class Graphic : Behaviour
-	{
-		public Color color = Color.white;
-	}
+	public class Graphic : Behaviour { }
 
 	public class Image : Graphic
 	{
@@ -37,11 +33,5 @@ namespace UnityEngine.UI
 	public class Button : Behaviour
 	{
 		public readonly Events.UnityEvent onClick = new Events.UnityEvent();
-		public bool interactable = true;
-	}
-
-	public class CanvasScaler : Behaviour
-	{
-		public Vector2 referenceResolution = new Vector2(1920, 1080);
 	}
 }

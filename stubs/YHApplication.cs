@@ -2,7 +2,7 @@
  * Stand-in for the studio's native SDK bridge (YHApplicationImp, YHApplication's models and enums,
  * and the YHAPI record of what was asked of it). Nothing native runs: the channel comes from the
  * setting YH_CHANNEL; login, notifications, native key-values, haptics, banners and tracking are
- * recorded; rewarded ads finish as watched; in-app purchase answers unpaid and never restores;
+ * recorded; rewarded ads finish as watched; no in-app purchase is ever restored (unpaid);
  * the anti-addiction policy and the real-name answer come from the settings YH_ANTI_ADDICTION
  * (a policy name) and YH_REAL_NAME_VERIFIED (true/false).
  */
@@ -22,13 +22,12 @@ namespace YHAPI
 
 public static class YHApplication
 {
-	public enum AntiAddictionPolicy { Unknown, Adult, NotAdult, Guest, TimeLimit }
-	public enum TapticImpactType { Light, Medium, Heavy }
+	public enum AntiAddictionPolicy { Unknown, Adult, NotAdult }
+	public enum TapticImpactType { Medium }
 
 	public class AntiAddictionResultModel
 	{
 		public AntiAddictionPolicy antiAddictionPolicy;
-		public string message = string.Empty;
 	}
 
 	public class RealNameVerifiedModel
@@ -38,13 +37,13 @@ public static class YHApplication
 
 	public class IapProductModel
 	{
-		public string productIdentifier = string.Empty, price = string.Empty;
+		public string price = string.Empty;
 	}
 }
 
 public class YHApplicationImp : MonoBehaviour
 {
-	public enum Channel { none, android_jrtt, android_google, ios_appstore }
+	public enum Channel { none, android_jrtt, ios_appstore }
 	public enum AdsType { YH_APPLOVING_ADS, YH_LIGHTGAME_ADS }
 
 	public event Action<YHApplication.AntiAddictionResultModel> onAntiAddictionNotified;
@@ -82,13 +81,6 @@ public class YHApplicationImp : MonoBehaviour
 	{
 		YHAPI.Recorder.Add("ShowRewardedAds", tag);
 		onFinished(true);
-	}
-
-	/// <summary>In-app purchase: answers unpaid.</summary>
-	public void Purchase(string productIdentifier, Action<bool> onFinished)
-	{
-		YHAPI.Recorder.Add("Purchase", productIdentifier);
-		onFinished(false);
 	}
 
 	public void RegisterAntiAddictionService()

@@ -15,7 +15,7 @@ public class ConfigTests : GameTest
 
 		MotorcycleTemplate thunder = MotorcycleTemplate.Dic()["thunder"];
 		Assert.Equal(MotorCapacity.acc, thunder.capacity);
-		Assert.Equal(650f, thunder.attribute.mcf_max_rpm);
+		Assert.Equal(650f, thunder.attributeList[0].mcf_max_rpm);
 		Assert.Equal(BossType.copter, BossTemplate.Tem("copter").type);
 		Assert.Equal(new[] { "ai1", "ai2" }, LevelTemplate.Tem("city:2").aiList.Select(a => a.key));
 		Assert.Null(LevelTemplate.Tem("city:1").boss);

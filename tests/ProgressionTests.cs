@@ -117,13 +117,6 @@ public class ProgressionTests : GameTest
 		Run(0.1f);
 		GameObject dot = button.transform.GetChild(0).gameObject;
 		Assert.True(dot.activeSelf);
-		GameManager.Signin();
-		Assert.Equal((1, 50, false), (GameManager.signinTimes, GameManager.gem, dot.activeSelf));
-		GameManager.Signin();
-		Assert.Equal(1, GameManager.signinTimes);
-		PlayerPrefs.SetString("nextSigninTime", (GameManager.nowTime - 1).ToString());
-		Run(1f);
-		Assert.True(dot.activeSelf);
 		PlayerPrefs.SetInt("signinTimes", SigninTemplate.Lis().Count);
 		Run(1f);
 		Assert.False(dot.activeSelf);
