@@ -34,8 +34,10 @@ public class BossTests : GameTest
 		boss.onDeath += () => dead = true;
 		game.host.StartFever(60f);
 		for (int hp = 3; hp >= 0; hp--) {
+			// A pickup that the host has already passed is left behind.
 			Rocket rocket = null;
-			for (int i = 0; i < 100 && !(rocket = Object.FindObjectOfType<Rocket>()); i++) {
+			for (int i = 0; i < 100 && !((rocket = Object.FindObjectOfType<Rocket>()) && rocket.transform.position.z > game.host.transform.position.z); i++) {
+				if (rocket) Object.DestroyImmediate(rocket.gameObject);
 				Run(0.1f);
 			}
 			Collider pickup = rocket.GetComponent<Collider>();

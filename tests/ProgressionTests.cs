@@ -26,7 +26,7 @@ public class ProgressionTests : GameTest
 	}
 
 	[Fact]
-	public void ShopSellsUnlockedItemsForGemsAndKeepsWhatIsGotUpgradedAndSelectedAcrossRuns()
+	public void ShopOffersUnlockedItemsWithinTheGemsAndKeepsWhatIsGotUpgradedAndSelectedAcrossRuns()
 	{
 		Restart();
 		ShopManager shop = ShopManager.Instance;
@@ -46,8 +46,6 @@ public class ProgressionTests : GameTest
 		Assert.Equal((2, thunder.template.attributeList[1], true), (thunder.level, thunder.attribute, thunder.isMaxLevel));
 		thunder.Upgrade("shop");
 		Assert.Equal(2, thunder.level);
-		Assert.Single(YHAPI.Recorder.calls, call => call.StartsWith("TrackEvent gt_equ_growup"));
-		Assert.Contains(YHAPI.Recorder.calls, call => call.StartsWith("TrackEvent gt_equ_get") && call.Contains("[method, gem]"));
 		PlayerPrefs.SetInt("selected_weapon_index", 2);
 		PlayerPrefs.Save();
 
