@@ -1,6 +1,7 @@
-// Does the engine's part and nothing more: creates the start component, GameApplication, and runs
-// the frame loop at 60 frames a second for the given number of frames (600 by default), printing
-// what the game reports. The channel and other settings come from the stand-ins' settings (README).
+// Does the engine's part: creates the start component, GameApplication, and runs the frame loop at
+// 60 frames a second for the given number of frames (600 by default), printing what the game
+// reports; on boss levels it holds the pointer as a user would. The channel and other settings
+// come from the stand-ins' settings (README).
 using System;
 using UnityEngine;
 
