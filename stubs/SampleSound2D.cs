@@ -16,7 +16,6 @@ public static class SampleSound2D
 	/// <summary>Resolves a key to a clip path, where no volume is wanted.</summary>
 	public static Func<string, string> OnKey2AudioNoParam;
 
-
 	static GameObject sRoot;
 	static readonly Dictionary<string, AudioSource> sEffects = new Dictionary<string, AudioSource>();
 
@@ -50,6 +49,6 @@ public static class SampleSound2D
 
 	public static void PlayBackground(string key)
 	{
-		if (OnKey2AudioNoParam != null) OnKey2AudioNoParam(key);
+		OnKey2AudioNoParam?.Invoke(key);
 	}
 }

@@ -122,7 +122,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-
 		/// <summary>
 		/// Calls the named method on every behaviour of this object (how the engine delivers
 		/// trigger and collision messages).
@@ -155,7 +154,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string method, object value = null) { gameObject.SendMessage(method, value); }
 	}
 
 	public class Behaviour : Component

@@ -317,11 +317,7 @@ namespace UnityEngine
 		static void Send(Collider c, string message, object arg)
 		{
 			var body = c.attachedRigidbody;
-			foreach (var go in new[] { c.gameObject, body ? body.gameObject : null }.Where(g => g).Distinct()) {
-				foreach (var script in go.components.OfType<MonoBehaviour>().ToArray()) {
-					if (!script.destroyed) Engine.Call(script, message, arg);
-				}
-			}
+			foreach (var go in new[] { c.gameObject, body ? body.gameObject : null }.Where(g => g).Distinct()) go.SendMessage(message, arg);
 		}
 	}
 }
