@@ -118,6 +118,8 @@ public class MapElementVehicle : MapElement
 
         if (collision.gameObject.layer == 11)
         {
+            // Cleared at once, so later contacts of the same physics step strike nothing.
+            isRunning = false;
             MeshRenderer[] mrs = GetComponentsInChildren<MeshRenderer>();
             for (int i = 0, imax = mrs.Length; i < imax; i++)
             {

@@ -49,4 +49,24 @@ public class MapElementTests : GameTest
 		Assert.False(truck);
 		Assert.NotNull(part.GetComponent<Rigidbody>());
 	}
+
+	[Fact]
+	public void AVehicleHitByABodyOfSeveralCollidersIsStruckOnce()
+	{
+		StartRace();
+		MapElementVehicle truck = Object.FindObjectOfType<MapElementVehicle>();
+		truck.Enter();
+		int strikes = 0;
+		MapElementVehicle.onBeStriked = (vehicle, collision) => strikes++;
+		GameObject wreck = new GameObject("wreck");
+		wreck.layer = 11;
+		wreck.AddComponent<Rigidbody>();
+		for (int i = 0; i < 2; i++) {
+			YHUtils.AddChild(new GameObject("part"), wreck.transform).AddComponent<BoxCollider>();
+		}
+		wreck.transform.position = truck.GetComponent<Collider>().bounds.center;
+		Run(0.1f);
+		Assert.False(truck);
+		Assert.Equal(1, strikes);
+	}
 }
