@@ -229,7 +229,7 @@ public class Boss : MonoBehaviour
         mWarheadObject = warhead;
         mWarheadObject.parent = mWarheadRotate;
         mWarheadRotate.localEulerAngles = new Vector3(0, 0, Random.Range(0, 360));
-        mWarheadRotate.DOLocalRotate(new Vector3(0, 0, 360), .5f, RotateMode.Fast)
+        mWarheadRotate.DOLocalRotate(new Vector3(0, 0, 360), .5f, RotateMode.FastBeyond360)
             .SetLoops(5).SetRelative().SetEase(Ease.Linear);
         mWarheadObject.DOLocalMoveX(2, 0.85f + Random.Range(0, 0.15f))
             .SetLoops(2, LoopType.Yoyo).SetEase(Ease.OutSine);

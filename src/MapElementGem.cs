@@ -78,7 +78,7 @@ public class MapElementGem : MapElement
     {
         base.Enter();
 
-        transform.DOLocalRotate(new Vector3(0, 360, 0), 1.0f).SetRelative().SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
+        transform.DOLocalRotate(new Vector3(0, 360, 0), 1.0f, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
 
         transform.DOLocalMoveY(0.3f, 0.5f).SetRelative().SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);
     }

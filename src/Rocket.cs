@@ -23,7 +23,7 @@ public class Rocket : MonoBehaviour
     {
         mLastRayLightEffect = GameManager.PlayEffect("RayLight", transform);
 
-        transform.DOLocalRotate(new Vector3(0, 360, 0), 3.0f).SetLoops(-1).SetRelative().SetEase(Ease.Linear);
+        transform.DOLocalRotate(new Vector3(0, 360, 0), 3.0f, RotateMode.FastBeyond360).SetLoops(-1).SetRelative().SetEase(Ease.Linear);
 
         transform.DOLocalMoveY(0.3f, 1.0f).SetLoops(-1, LoopType.Yoyo).SetRelative().SetEase(Ease.InOutSine);
     }

@@ -1,7 +1,8 @@
 /*
  * Stand-in for DOTween (DG.Tweening): a small working replacement of the called members. Each tween
  * moves its value from the start to the end over its duration on the engine's frame loop (scaled
- * time unless SetUpdate(true)), with the called eases, loops, delay, relative ends and OnComplete.
+ * time unless SetUpdate(true)), with the called eases, loops, delay, relative ends, OnComplete and
+ * RotateMode.Fast's shortest route.
  */
 using System;
 using System.Collections.Generic;
@@ -22,7 +23,7 @@ namespace DG.Tweening
 		internal Vector3 from, to;
 		internal float duration, delay, elapsed;
 		internal int loops = 1, loop;
-		internal bool relative, independent, started;
+		internal bool relative, independent, started, shortest;
 		internal Ease ease = Ease.OutSine;
 		internal LoopType loopType;
 		internal Action onComplete;
@@ -33,6 +34,8 @@ namespace DG.Tweening
 		public Tweener SetDelay(float value) { delay = value; return this; }
 		public Tweener SetUpdate(bool isIndependentUpdate) { independent = isIndependentUpdate; return this; }
 		public Tweener OnComplete(Action action) { onComplete = action; return this; }
+
+		static float Shortest(float turn) { return Mathf.Repeat(turn + 180f, 360f) - 180f; }
 
 		static float Evaluate(Ease ease, float t)
 		{
@@ -55,6 +58,8 @@ namespace DG.Tweening
 				started = true;
 				from = getter();
 				if (relative) to = from + to;
+				// RotateMode.Fast turns by the shortest route, never more than 180 degrees an axis.
+				if (shortest) to = from + new Vector3(Shortest(to.x - from.x), Shortest(to.y - from.y), Shortest(to.z - from.z));
 			}
 			elapsed += dt;
 			while (true) {
@@ -88,13 +93,13 @@ namespace DG.Tweening
 
 		static DOTween() { Engine.onReset += () => { sTweens.Clear(); sHooked = false; }; }
 
-		internal static Tweener Add(object target, Func<Vector3> getter, Action<Vector3> setter, Vector3 to, float duration)
+		internal static Tweener Add(object target, Func<Vector3> getter, Action<Vector3> setter, Vector3 to, float duration, bool shortest = false)
 		{
 			if (!sHooked) {
 				sHooked = true;
 				Engine.onTween += Update;
 			}
-			var t = new Tweener { target = target, getter = getter, setter = setter, to = to, duration = duration };
+			var t = new Tweener { target = target, getter = getter, setter = setter, to = to, duration = duration, shortest = shortest };
 			sTweens.Add(t);
 			return t;
 		}
@@ -126,8 +131,8 @@ namespace DG.Tweening
 		public static Tweener DOLocalMoveY(this Transform t, float to, float duration) { return DOTween.Add(t, () => new Vector3(t.localPosition.y, 0, 0), v => t.localPosition = new Vector3(t.localPosition.x, v.x, t.localPosition.z), new Vector3(to, 0, 0), duration); }
 		public static Tweener DOLocalMoveZ(this Transform t, float to, float duration) { return DOTween.Add(t, () => new Vector3(t.localPosition.z, 0, 0), v => t.localPosition = new Vector3(t.localPosition.x, t.localPosition.y, v.x), new Vector3(to, 0, 0), duration); }
 		public static Tweener DOScale(this Transform t, float to, float duration) { return DOTween.Add(t, () => t.localScale, v => t.localScale = v, Vector3.one * to, duration); }
-		public static Tweener DOLocalRotate(this Transform t, Vector3 to, float duration, RotateMode mode = RotateMode.Fast) { return DOTween.Add(t, () => t.localEulerAngles, v => t.localRotation = Quaternion.Euler(v.x, v.y, v.z), to, duration); }
-		public static Tweener DORotate(this Transform t, Vector3 to, float duration, RotateMode mode = RotateMode.Fast) { return DOTween.Add(t, () => t.eulerAngles, v => t.rotation = Quaternion.Euler(v.x, v.y, v.z), to, duration); }
+		public static Tweener DOLocalRotate(this Transform t, Vector3 to, float duration, RotateMode mode = RotateMode.Fast) { return DOTween.Add(t, () => t.localEulerAngles, v => t.localRotation = Quaternion.Euler(v.x, v.y, v.z), to, duration, mode == RotateMode.Fast); }
+		public static Tweener DORotate(this Transform t, Vector3 to, float duration, RotateMode mode = RotateMode.Fast) { return DOTween.Add(t, () => t.eulerAngles, v => t.rotation = Quaternion.Euler(v.x, v.y, v.z), to, duration, mode == RotateMode.Fast); }
 		public static Tweener DOFade(this CanvasGroup g, float to, float duration) { return DOTween.Add(g, () => new Vector3(g.alpha, 0, 0), v => g.alpha = v.x, new Vector3(to, 0, 0), duration); }
 		public static Tweener DOFillAmount(this Image i, float to, float duration) { return DOTween.Add(i, () => new Vector3(i.fillAmount, 0, 0), v => i.fillAmount = v.x, new Vector3(to, 0, 0), duration); }
 	}

@@ -58,6 +58,17 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
+	public void AWarheadSpinsAroundItsPathToTheBoss()
+	{
+		GameScene game = StartCarBossRace();
+		game.boss.BeAttacked(new GameObject("warhead").transform, game.host);
+		Transform spin = game.boss.transform.Find("warheadRoot/warheadRotateNode");
+		float start = spin.localEulerAngles.z;
+		Run(0.125f);
+		Assert.InRange(Mathf.Repeat(spin.localEulerAngles.z - start, 360f), 60f, 120f);
+	}
+
+	[Fact]
 	public void CreatePicksTheCopterFromItsTemplate()
 	{
 		Boss boss = Boss.Create(BossTemplate.Tem("copter"));
