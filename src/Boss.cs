@@ -210,7 +210,9 @@ public class Boss : MonoBehaviour
                 // warhead explodes where it is.
                 SampleSound2D.PlayEffect("1003");
                 GameManager.PlayITOEffect("baozha", null, 5).position = mWarheadObject.position;
-                mWarheadObject.GetChild(0).parent = null;
+                Transform trailEffect = mWarheadObject.GetChild(0);
+                trailEffect.parent = null;
+                Destroy(trailEffect.gameObject, 2);
                 Destroy(mWarheadObject.gameObject);
             }
         }

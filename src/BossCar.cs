@@ -66,7 +66,7 @@ public class BossCar : Boss
         base.Init();
         // The follow node is an unparented node that stays at x = 0 and tracks the boss's z each
         // frame. It is handed to GameManager.TranslateEffectSimulationWorldToCustom with each
-        // grenade.
+        // grenade, and destroyed with this component.
         mFollowNode = new GameObject("__BossCar__FollowNode").transform;
         mCannon = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "cannon").transform;
         mBodyRoot = YHUtils.FindGameObjectByName(gameObject, "body").transform;
@@ -88,6 +88,13 @@ public class BossCar : Boss
                 lerp * 8);
             mWheelRoot.localEulerAngles = Vector3.up * mBodyRoot.localEulerAngles.y;
             mCannon.LookAt(target);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (mFollowNode) {
+            Destroy(mFollowNode.gameObject);
         }
     }
 

@@ -482,13 +482,14 @@ public class Motorcycle : MonoBehaviour
 		{
 			// The buffer grows by frame time while a target is found and shrinks back toward 0
 			// when none is found; with a 0.5 s buffer at 60 fps, about 30 frames of contact are
-			// needed before Attack runs.
+			// needed before each Attack, which empties the buffer again.
 			var target = DetectAttackTarget();
 			if (target)
 			{
 				if (mAttackBufferTime >= player.weapon.attackBufferTime)
 				{
 					Attack(target);
+					mAttackBufferTime = 0f;
 				}
 				else
 				{

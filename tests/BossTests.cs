@@ -41,8 +41,9 @@ public class BossTests : GameTest
 				Run(0.1f);
 			}
 			Collider pickup = rocket.GetComponent<Collider>();
-			game.host.targetX = pickup.transform.position.x;
+			// The user keeps steering onto the pickup, whatever nudges the host aside.
 			for (int i = 0; i < 100 && pickup.enabled; i++) {
+				game.host.targetX = pickup.transform.position.x;
 				Run(0.1f);
 			}
 			Assert.Equal(game.host.player.rockectMountPoint, pickup.transform.parent);

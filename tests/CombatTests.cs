@@ -11,9 +11,9 @@ public class CombatTests : GameTest
 		Transform chassis = rival.transform.Find("chassis");
 		int hits = 0;
 		rival.onBeAttacked += (sender, by, combo) => hits += by == host ? 1 : 0;
-		for (int i = 0; i < 30 && rival; i++) {
+		for (int i = 0; i < 150 && rival; i++) {
 			rival.transform.position = host.transform.position + new Vector3(1f, 0, 0);
-			Run(0.5f);
+			Run(0.1f);
 		}
 		Assert.False(rival);
 		Assert.True(hits > 1);
