@@ -28,7 +28,7 @@ public class BossCar : Boss
         private void Awake()
         {
             gameObject.AddComponent<SphereCollider>().material = Resources.Load<PhysicMaterial>("Physic Material/slippy");
-            gameObject.layer = 17;
+            gameObject.layer = GameWorldUtils.Layer_Grenade;
         }
 
         void Update()

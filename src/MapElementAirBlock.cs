@@ -1,8 +1,8 @@
 /*
  * Loads a rotated, scaled trigger volume from JSON. The base class places it at x and z with y at
- * 0; this class then applies rotation and scale and makes the collider a trigger on layer 18.
- * ToJson adds the same rotation and scale keys to the base path, x and z, so saving and loading
- * stay symmetric.
+ * 0; this class then applies rotation and scale and makes the collider a trigger on the Obstacle
+ * layer. ToJson adds the same rotation and scale keys to the base path, x and z, so saving and
+ * loading stay symmetric.
  */
 using UnityEngine;
 using DG.Tweening;
@@ -28,7 +28,7 @@ public class MapElementAirBlock : MapElement
         transform.localRotation = Quaternion.Euler((float)(double)jsonData["rx"], (float)(double)jsonData["ry"], (float)(double)jsonData["rz"]);
         transform.localScale = new Vector3((float)(double)jsonData["sx"], (float)(double)jsonData["sy"], (float)(double)jsonData["sz"]);
 
-        gameObject.layer = 18;
+        gameObject.layer = GameWorldUtils.Layer_Obstacle;
         gameObject.GetComponent<Collider>().isTrigger = true;
     }
 

@@ -31,7 +31,7 @@ public class MapElementGem : MapElement
     public override void Serialize(JsonData jsonData)
     {
         transform.localPosition = new Vector3((float)(double)jsonData["px"], (float)(double)jsonData["py"], (float)(double)jsonData["pz"]);
-        gameObject.layer = 12;
+        gameObject.layer = GameWorldUtils.Layer_Gem;
         GetComponent<Collider>().isTrigger = true;
     }
 

@@ -2,7 +2,7 @@
  * Drives a traffic vehicle forward along world z. Enter makes its rigidbody dynamic with frozen
  * rotation, turns off the colliders on its mesh parts and caches a box around its main collider.
  * Each frame a forward box cast eases speed toward zero when something lies within 10 units, and
- * toward MaxVelocity otherwise. A collision with a layer 11 object darkens and detaches every mesh
+ * toward MaxVelocity otherwise. A collision with a Motor-layer object darkens and detaches every mesh
  * part, plays an effect, destroys the vehicle and raises onBeStriked.
  */
 using UnityEngine;
@@ -25,7 +25,7 @@ public class MapElementVehicle : MapElement
 
     void Awake()
     {
-        gameObject.layer = 15;
+        gameObject.layer = GameWorldUtils.Layer_Vehicle;
     }
 
     public override void Enter()
@@ -116,7 +116,7 @@ public class MapElementVehicle : MapElement
         if (!isRunning)
             return;
 
-        if (collision.gameObject.layer == 11)
+        if (collision.gameObject.layer == GameWorldUtils.Layer_Motor)
         {
             // Cleared at once, so later contacts of the same physics step strike nothing.
             isRunning = false;

@@ -50,7 +50,7 @@ public class MapElementWalker : MapElement {
     {
         base.Enter();
 
-        gameObject.layer = 14;
+        gameObject.layer = GameWorldUtils.Layer_Walker;
         mSelfTrans = transform;
         mMainAnimator = GetComponent<Animator>();
         mMainCollider = GetComponent<Collider>();

@@ -49,7 +49,7 @@ public class Motorcycle : MonoBehaviour
     /// </summary>
     public Boolean enableTireTrace;
 	/// <summary>
-	/// Effect played while the rear wheel rolls on layer 10; an empty name plays nothing.
+	/// Effect played while the rear wheel rolls on the Road layer; an empty name plays nothing.
 	/// </summary>
 	public String defaultTireEffectName = String.Empty;
 
@@ -177,8 +177,8 @@ public class Motorcycle : MonoBehaviour
 		// Rear wheel rpm is scaled by radius over 0.26 before it is compared with rpm limits; a
 		// radius of 0.52 gives a factor of 2, so 400 rpm counts as 800.
 		mRearWheelRpmFactor = mRearwheelCollider.radius / 0.26f;
-		mRearwheelCollider.gameObject.layer = 9;
-		mFrontwheelCollider.gameObject.layer = 9;
+		mRearwheelCollider.gameObject.layer = GameWorldUtils.Layer_Wheel;
+		mFrontwheelCollider.gameObject.layer = GameWorldUtils.Layer_Wheel;
 		// After reparenting, the wheel colliders follow the root transform, so the lean that
 		// Aligning applies to mChassis does not tilt them.
 		mRearwheelCollider.transform.parent = mSelfTrans;
@@ -187,8 +187,8 @@ public class Motorcycle : MonoBehaviour
 		mChassis = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "chassis").transform;
 		player = Player.Create(mChassis);
 		mColliderBody = YHUtils.FindGameObjectByName(mChassis.gameObject, "body");
-		mColliderBody.layer = 11;
-		gameObject.layer = 11;
+		mColliderBody.layer = GameWorldUtils.Layer_Motor;
+		gameObject.layer = GameWorldUtils.Layer_Motor;
 		mAccelerateNode = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "accelerate");
 		// One particle effect is created under each child of the accelerate node and stopped at
 		// once; StartAccelerate and StopAccelerate toggle them.
@@ -280,7 +280,7 @@ public class Motorcycle : MonoBehaviour
 	private void OnRunningUpdate(LiteFSMState state)
 	{
 		//接触跳台时
-		if (mFrontwheelCollider.GetGroundHit(out var wheelHit) && wheelHit.collider.gameObject.layer == 13 && wheelHit.collider.GetComponent<MapElement>().type == MapElementType.JumpingPlatform)
+		if (mFrontwheelCollider.GetGroundHit(out var wheelHit) && wheelHit.collider.gameObject.layer == GameWorldUtils.Layer_AccelerationRibbon && wheelHit.collider.GetComponent<MapElement>().type == MapElementType.JumpingPlatform)
 		{
 			//向上起跳
 			mSelfTrans.up = wheelHit.normal;
@@ -373,7 +373,7 @@ public class Motorcycle : MonoBehaviour
 				if (isRearWheelGrounded && mRearwheelCollider.rpm > 1f)
 				{
 					Int32 layer = wheelHit2.collider.gameObject.layer;
-					if (layer == 19)
+					if (layer == GameWorldUtils.Layer_SlowZone)
 					{
 						MapElementSlowZone template = wheelHit2.collider.gameObject.GetComponent<MapElementSlowZone>();
 						if (template)
@@ -386,7 +386,7 @@ public class Motorcycle : MonoBehaviour
 							StopTireEffect();
 						}
 					}
-					else if (layer == 10)
+					else if (layer == GameWorldUtils.Layer_Road)
 					{
 						PlayTireEffect(defaultTireEffectName);
 					}
@@ -405,9 +405,9 @@ public class Motorcycle : MonoBehaviour
 			if (drive)
 			{
 				mFrontwheelCollider.brakeTorque = 0f;
-				// Rolling the rear wheel onto layer 13 keeps triggering boosts; the 0.3 s gate in
-				// StartAccelerate limits how often they kick.
-				if (isRearWheelGrounded && wheelHit2.collider.gameObject.layer == 13)
+				// Rolling the rear wheel onto the AccelerationRibbon layer keeps triggering boosts; the
+				// 0.3 s gate in StartAccelerate limits how often they kick.
+				if (isRearWheelGrounded && wheelHit2.collider.gameObject.layer == GameWorldUtils.Layer_AccelerationRibbon)
 				{
 					StartAccelerate(mcf_accelerate_duration);
 				}

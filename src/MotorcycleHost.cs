@@ -2,7 +2,7 @@
  * Runs the player's bike: it sets up tire traces on Init, applies the user's steering sensitivity
  * on Play, and brakes harder with added drag on Stop. A hard collision with a rival throws the
  * rival out of control, trades velocity and reports the impulse through onStrikeAI. Triggers on
- * layer 16 are disabled and passed to onGetRocket.
+ * the Rocket layer are disabled and passed to onGetRocket.
  */
 using System;
 using DG.Tweening;
@@ -68,7 +68,7 @@ public class MotorcycleHost : Motorcycle
 
 	private void OnTriggerEnter(Collider other)
 	{
-		if (other.gameObject.layer == 16)
+		if (other.gameObject.layer == GameWorldUtils.Layer_Rocket)
 		{
 			// Disabling the collider first ensures a pickup fires only once.
 			other.enabled = false;
