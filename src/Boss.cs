@@ -148,10 +148,10 @@ public class Boss : MonoBehaviour
         // toward the side opposite the boss's target, and removed after 10 seconds. At most one
         // pickup spawns per frame.
         if (selfPosition.z + 50 > mNextWeaponGenerateZ) {
-            Transform ret = YHUtils.Instantiate("Entities/Boss/rocket").transform;
-            GameManager.PlayITOEffect("daoju", ret, 0);
-            ret.position = new Vector3(-mFollowTargetX * 0.5f, 0, mNextWeaponGenerateZ);
-            Destroy(ret.gameObject, 10);
+            Transform rocket = YHUtils.Instantiate("Entities/Boss/rocket").transform;
+            GameManager.PlayITOEffect("daoju", rocket, 0);
+            rocket.position = new Vector3(-mFollowTargetX * 0.5f, 0, mNextWeaponGenerateZ);
+            Destroy(rocket.gameObject, 10);
             mNextWeaponGenerateZ += attribute.generateRocketInterval;
 
             // Restarting the side-switch timer delays the next flip check to 2 seconds after each

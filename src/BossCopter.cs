@@ -65,12 +65,12 @@ public class BossCopter : Boss
     {
         // The fraction goes from 0 toward 1 across the burst. With 4 shots, the values 0, 0.25,
         // 0.5 and 0.75 put the shots 20, 14.25, 8.5 and 2.75 units ahead of the target.
-        float i = 1 - (float)mAttackTimes / mMaxAttackTimes;
-        Vector3 shootTarget = new Vector3(mShootTargetX, 0, target.position.z + Mathf.Lerp(20, -3, i));
+        float progress = 1 - (float)mAttackTimes / mMaxAttackTimes;
+        Vector3 shootTarget = new Vector3(mShootTargetX, 0, target.position.z + Mathf.Lerp(20, -3, progress));
         mCannon.LookAt(shootTarget);
-        Transform parent = GameManager.PlayITOEffect("weapon11", mCannon, 0.5f);
-        parent.localPosition = new Vector3(0, 0, 1.5f);
-        GameManager.TranslateEffectSimulationWorldToCustom(parent, mCannon);
+        Transform fireEffect = GameManager.PlayITOEffect("weapon11", mCannon, 0.5f);
+        fireEffect.localPosition = new Vector3(0, 0, 1.5f);
+        GameManager.TranslateEffectSimulationWorldToCustom(fireEffect, mCannon);
         Transform line = GameManager.PlayITOEffect("saoshedandao", mCannon, 0.15f);
         line.localPosition = new Vector3(0, 0, 2);
         line.DOLocalMoveZ(Random.Range(12f, 24f), 0.15f).SetEase(Ease.Linear);

@@ -334,15 +334,15 @@ public class GameWorldMap : MonoBehaviour
 
             // Each element's prefab path comes from its JSON entry, and the element reads the rest
             // of its data itself.
-            var go = YHUtils.Instantiate(element["path"].ToString(), mapElementsNode).GetComponent<MapElement>();
-            go.Serialize(element);
+            var mapElement = YHUtils.Instantiate(element["path"].ToString(), mapElementsNode).GetComponent<MapElement>();
+            mapElement.Serialize(element);
 
-            mMapElements[i] = go;
+            mMapElements[i] = mapElement;
 
-            if (go.type == MapElementType.Terminal)
+            if (mapElement.type == MapElementType.Terminal)
             {
                 // When there are several terminals, the nearest one is kept.
-                length = Mathf.Min(length, go.transform.position.z + 1f);
+                length = Mathf.Min(length, mapElement.transform.position.z + 1f);
             }
         }
 
@@ -371,11 +371,11 @@ public class GameWorldMap : MonoBehaviour
             mHost = (MotorcycleHost)player;
             mHostTrans = mHost.transform;
 
-            foreach (MotorcycleAI player2 in mPlayers)
+            foreach (MotorcycleAI ai in mPlayers)
             {
-                if (player2)
+                if (ai)
                 {
-                    player2.host = mHost;
+                    ai.host = mHost;
                 }
             }
         }

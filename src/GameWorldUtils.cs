@@ -22,20 +22,20 @@ public class GameWorldUtils
 	
 	public static Vector3 CalcMapSegmentSize(GameObject go)
 	{
-		// aVector3Max collects the smallest bounds corner and aVector3Min the largest, so their
+		// boundsMin collects the smallest bounds corner and boundsMax the largest, so their
 		// difference is the combined extent of all meshes.
-		Vector3 aVector3Max = Vector3.one * float.MaxValue;
-		Vector3 aVector3Min = Vector3.one * float.MinValue;
+		Vector3 boundsMin = Vector3.one * float.MaxValue;
+		Vector3 boundsMax = Vector3.one * float.MinValue;
 		
 		MeshRenderer[] rs = go.GetComponentsInChildren<MeshRenderer>();
 		
 		foreach(MeshRenderer r in rs)
 		{
-			aVector3Max = Vector3.Min (aVector3Max, r.bounds.min);
-			aVector3Min = Vector3.Max (aVector3Min, r.bounds.max);
+			boundsMin = Vector3.Min (boundsMin, r.bounds.min);
+			boundsMax = Vector3.Max (boundsMax, r.bounds.max);
 		}
 		
-		return aVector3Min-aVector3Max;
+		return boundsMax-boundsMin;
 	}
 	
 	public static int CalcMapSegmentLength(GameObject go)

@@ -114,19 +114,19 @@ public class MapElementWalker : MapElement {
     {
         if (!isRunning) return;
 
-        Rigidbody pelvis = other.GetComponentInParent<Rigidbody>();
+        Rigidbody riderRigidbody = other.GetComponentInParent<Rigidbody>();
 
         Vector3 playerVelocity = Vector3.zero;
         float d = 0.0f;
 
-        if (pelvis)
+        if (riderRigidbody)
         {
-            playerVelocity = pelvis.velocity;
-            Vector3 pelvisToCenter = transform.position - pelvis.position;
+            playerVelocity = riderRigidbody.velocity;
+            Vector3 riderToCenter = transform.position - riderRigidbody.position;
             // d is half the absolute cosine between the direction to the center and the rider's
             // velocity, so it ranges from 0 to 0.5. A head-on hit gives 0.5; a hit 30 degrees off
             // gives about 0.43.
-            d = Mathf.Abs(Vector3.Dot(pelvisToCenter.normalized, playerVelocity.normalized)) * 0.5f;
+            d = Mathf.Abs(Vector3.Dot(riderToCenter.normalized, playerVelocity.normalized)) * 0.5f;
 
             // Glancing contacts are ignored and leave the walker running: those more than about
             // 72.5 degrees off, where the cosine is below 0.3.
@@ -156,8 +156,8 @@ public class MapElementWalker : MapElement {
         // The push scales with d and with the rigidbody's mass over 60. For example, a mass of 60
         // and d of 0.5 pass half the rider's velocity to the ragdoll, and the rider keeps the
         // other half.
-        playerVelocity = playerVelocity * d * (pelvis.mass / 60.0f);
-        pelvis.velocity = pelvis.velocity * (1.0f - d);
+        playerVelocity = playerVelocity * d * (riderRigidbody.mass / 60.0f);
+        riderRigidbody.velocity = riderRigidbody.velocity * (1.0f - d);
 
         Rigidbody[] rigidbodies = ragDoll.GetComponentsInChildren<Rigidbody>();
         foreach (var rigidbody in rigidbodies)

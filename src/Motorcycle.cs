@@ -333,7 +333,7 @@ public class Motorcycle : MonoBehaviour
 				velocity.y = 0f;
 			}
 			//移动
-			Boolean isRearWheelGrounded = mRearwheelCollider.GetGroundHit(out var wheelHit2);
+			Boolean isRearWheelGrounded = mRearwheelCollider.GetGroundHit(out var rearWheelHit);
 			// With deltaTime 0.02 the floor rises from 0 to 0.32 in the first frame, and it decays
 			// back toward 0 when not driving.
 			mMinHorizontalOffsetFactor = Mathf.Lerp(mMinHorizontalOffsetFactor, drive ? 16f : 0f, state.DeltaTime);
@@ -372,14 +372,14 @@ public class Motorcycle : MonoBehaviour
 				Single drag = 0;
 				if (isRearWheelGrounded && mRearwheelCollider.rpm > 1f)
 				{
-					Int32 layer = wheelHit2.collider.gameObject.layer;
+					Int32 layer = rearWheelHit.collider.gameObject.layer;
 					if (layer == GameWorldUtils.Layer_SlowZone)
 					{
-						MapElementSlowZone template = wheelHit2.collider.gameObject.GetComponent<MapElementSlowZone>();
-						if (template)
+						MapElementSlowZone slowZone = rearWheelHit.collider.gameObject.GetComponent<MapElementSlowZone>();
+						if (slowZone)
 						{
-							drag = template.drag;
-							PlayTireEffect(template.ITOEffectName);
+							drag = slowZone.drag;
+							PlayTireEffect(slowZone.ITOEffectName);
 						}
 						else
 						{
@@ -407,7 +407,7 @@ public class Motorcycle : MonoBehaviour
 				mFrontwheelCollider.brakeTorque = 0f;
 				// Rolling the rear wheel onto the AccelerationRibbon layer keeps triggering boosts; the
 				// 0.3 s gate in StartAccelerate limits how often they kick.
-				if (isRearWheelGrounded && wheelHit2.collider.gameObject.layer == GameWorldUtils.Layer_AccelerationRibbon)
+				if (isRearWheelGrounded && rearWheelHit.collider.gameObject.layer == GameWorldUtils.Layer_AccelerationRibbon)
 				{
 					StartAccelerate(mcf_accelerate_duration);
 				}
@@ -422,8 +422,8 @@ public class Motorcycle : MonoBehaviour
 				{
 					// Idling or attacking lowers the rpm cap to the idle value and also brakes the
 					// front wheel once it is exceeded, holding the bike near that speed.
-					Single grade = idlingDrive || player.attacking ? mcf_idle_drive_rpm : mcf_max_rpm;
-					Boolean exceed = mRearwheelCollider.rpm * mRearWheelRpmFactor > grade;
+					Single rpmLimit = idlingDrive || player.attacking ? mcf_idle_drive_rpm : mcf_max_rpm;
+					Boolean exceed = mRearwheelCollider.rpm * mRearWheelRpmFactor > rpmLimit;
 					mRearwheelCollider.motorTorque = exceed ? 0f : mcf_max_motorTorque;
 					if (idlingDrive || player.attacking)
 					{
@@ -459,7 +459,7 @@ public class Motorcycle : MonoBehaviour
 			{
 				// A trace ends when the rear wheel is airborne or barely slipping; the old line
 				// fades out after 5 s, and the next slipping frame starts a new one.
-				if (!isRearWheelGrounded || Mathf.Abs(wheelHit2.sidewaysSlip) <= 0.01f)
+				if (!isRearWheelGrounded || Mathf.Abs(rearWheelHit.sidewaysSlip) <= 0.01f)
 				{
 					if (mTireTrace)
 					{
@@ -626,10 +626,10 @@ public class Motorcycle : MonoBehaviour
 		r.AddForceAtPosition(new Vector3(offsetX, 9f, 3f), mChassis.localToWorldMatrix.MultiplyPoint(new Vector3(0f, 0.3f, -1.5f)), ForceMode.VelocityChange);
 		player.transform.parent = mSelfTrans;
 		player.ExcuteDeath(mRigidbody.velocity);
-		Collider[] components = mColliderBody.GetComponents<Collider>();
-		foreach (Collider item in components)
+		Collider[] colliders = mColliderBody.GetComponents<Collider>();
+		foreach (Collider bodyCollider in colliders)
 		{
-			Destroy(item);
+			Destroy(bodyCollider);
 		}
 		if (mAccelerateNode)
 		{
@@ -850,8 +850,8 @@ public class Motorcycle : MonoBehaviour
 		}
 		else
 		{
-			Boolean right2 = aggressor.transform.position.x - mSelfTrans.position.x < 0f;
-			Death(right2 ? 2 : -2);
+			Boolean left = aggressor.transform.position.x - mSelfTrans.position.x < 0f;
+			Death(left ? 2 : -2);
 		}
 	}
 
@@ -882,10 +882,10 @@ public class Motorcycle : MonoBehaviour
 		var origin = player.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0f, 0.5f, 0f));
 		for (Int32 i = 0, length =  player.attackDetectDirections.Length; i < length; i++)
 		{
-			var rs = Linecast(origin, origin + player.attackDetectDirections[i], out hitInfo);
-			if (rs)
+			var target = Linecast(origin, origin + player.attackDetectDirections[i], out hitInfo);
+			if (target)
 			{
-				return rs;
+				return target;
 			}
 		}
 		return null;
@@ -909,11 +909,11 @@ public class Motorcycle : MonoBehaviour
 				if (player.weapon.attackMultipleTargets)
 				{
 					// At most 8 colliders inside the sphere are examined.
-					Collider[] candidateAries = new Collider[8];
-					Int32 length = Physics.OverlapSphereNonAlloc(origin, distance, candidateAries, mMotorcycleLayerMask, QueryTriggerInteraction.Ignore);
+					Collider[] candidates = new Collider[8];
+					Int32 length = Physics.OverlapSphereNonAlloc(origin, distance, candidates, mMotorcycleLayerMask, QueryTriggerInteraction.Ignore);
 					for (Int32 i = 0; i < length; i++)
 					{
-						Motorcycle mtc = candidateAries[i].GetComponentInParent<Motorcycle>();
+						Motorcycle mtc = candidates[i].GetComponentInParent<Motorcycle>();
 						if (mtc && mtc.groupID != groupID)
 						{
 							mtc.BeAttacked(this, Vector3.zero, combo);
@@ -1004,10 +1004,10 @@ public class Motorcycle : MonoBehaviour
 	private Vector3 CalcRearWheelContactPoint()
 	{
 		RaycastHit hitInfo;
-		Vector3 vector = mRearwheelParent.localToWorldMatrix.MultiplyVector(Vector3.down);
-		if (Physics.Raycast(mRearwheel.position, vector, out hitInfo, Single.MaxValue, mWheelContactLayerMask))
+		Vector3 down = mRearwheelParent.localToWorldMatrix.MultiplyVector(Vector3.down);
+		if (Physics.Raycast(mRearwheel.position, down, out hitInfo, Single.MaxValue, mWheelContactLayerMask))
 		{
-			return hitInfo.point - vector * 0.01f;
+			return hitInfo.point - down * 0.01f;
 		}
 		return Vector3.zero;
 	}
@@ -1094,7 +1094,7 @@ public class Motorcycle : MonoBehaviour
   /// <summary>
   /// Current HP over the HP recorded at Play, e.g. 30 of 100 gives 0.3.
   /// </summary>
-  public float HPProgress { get { return (float)HP / (float)mInitialHP; } }
+  public float HPProgress { get { return (float)HP / mInitialHP; } }
 	public LiteFSM mainFSM { get { return mMainFSM; } }
 	public Rigidbody mainRigidbody { get { return mRigidbody; } }
 }

@@ -95,8 +95,8 @@ public class MotorcycleAI : Motorcycle
 
 	public static MotorcycleAI Create(GameWorldMap gameWorldMap, AITemplate template)
 	{
-		MotorcycleTemplate template2 = template.motorList[Random.Range(0, template.motorList.Count)];
-		MotorcycleAI motorcycleAI = Create<MotorcycleAI>(template2, template.motorLevel, gameWorldMap);
+		MotorcycleTemplate motorTemplate = template.motorList[Random.Range(0, template.motorList.Count)];
+		MotorcycleAI motorcycleAI = Create<MotorcycleAI>(motorTemplate, template.motorLevel, gameWorldMap);
 		motorcycleAI.InitAI(template);
 		return motorcycleAI;
 	}
@@ -147,24 +147,24 @@ public class MotorcycleAI : Motorcycle
 		mAIControllerFSM.Update(Time.deltaTime);
 		if (host != null)
 		{
-			Vector3 position = host.transform.position;
-			Vector3 position2 = mSelfTrans.position;
-			float num = position2.z - position.z;
+			Vector3 hostPosition = host.transform.position;
+			Vector3 selfPosition = mSelfTrans.position;
+			float leadDistance = selfPosition.z - hostPosition.z;
 			// mWaitingDistance is set in Play; a rival leading by more than that stops driving
 			// until the host catches up.
-			if (num > mWaitingDistance)
+			if (leadDistance > mWaitingDistance)
 			{
 				drive = false;
 			}
 			else
 			{
 				drive = true;
-				if (position.z < mMaxPursuitPos && Mathf.Abs(num) < mPursuitDistance && Mathf.Abs(position2.x - position.x) < mPursuitWidth)
+				if (hostPosition.z < mMaxPursuitPos && Mathf.Abs(leadDistance) < mPursuitDistance && Mathf.Abs(selfPosition.x - hostPosition.x) < mPursuitWidth)
 				{
-					// Example: host rpm R, rival 5 behind (num -5), mPursuitDistance 10,
+					// Example: host rpm R, rival 5 behind (leadDistance -5), mPursuitDistance 10,
 					// mSprintScale 1.5 gives Lerp(1, 1.5, 0.5) = 1.25R; a rival ahead uses
 					// mIdlingScale instead, and at zero gap the factor is 1.
-					mcf_max_rpm = host.attribute.mcf_max_rpm * Mathf.Lerp(1f, (!(num > 0f)) ? mSprintScale : mIdlingScale, Mathf.Abs(num) / mPursuitDistance);
+					mcf_max_rpm = host.attribute.mcf_max_rpm * Mathf.Lerp(1f, (!(leadDistance > 0f)) ? mSprintScale : mIdlingScale, Mathf.Abs(leadDistance) / mPursuitDistance);
 				}
 				else
 				{
@@ -184,7 +184,7 @@ public class MotorcycleAI : Motorcycle
 		mRankMeshRender.enabled = true;
 		// Atlas cells are two columns 0.36 apart and rows 0.125 down; for example, rank 3 gives
 		// offset (0.36, -0.125).
-		mRankMaterial.mainTextureOffset = new Vector2((float)(rank % 2) * 0.36f, -0.125f * (float)(rank / 2));
+		mRankMaterial.mainTextureOffset = new Vector2((rank % 2) * 0.36f, -0.125f * (rank / 2));
 	}
 
 	protected override void BeAttacked(Motorcycle aggressor, Vector3 hitPoint, int combo)
@@ -218,13 +218,13 @@ public class MotorcycleAI : Motorcycle
 		targetX = Mathf.Lerp(targetX, mSelfTrans.position.x, state.TickTime);
 		if (forwardHitDistance < mBoxCastDistance)
 		{
-			float num = leftHitDistance;
-			float num2 = rightHitDistance;
+			float leftDistance = leftHitDistance;
+			float rightDistance = rightHitDistance;
 			// Turns only if one side has more than 1 unit free, choosing the wider side; a tie
 			// picks right.
-			if (num > 1f || num2 > 1f)
+			if (leftDistance > 1f || rightDistance > 1f)
 			{
-				mIsTurnLeft = (num > num2);
+				mIsTurnLeft = (leftDistance > rightDistance);
 				state.Performer.NextState = "turning";
 			}
 		}
@@ -249,13 +249,13 @@ public class MotorcycleAI : Motorcycle
 
 	private void OnTurningUpdate(LiteFSMState state)
 	{
-		float num = forwardHitDistance;
-		if (num < mBoxCastDistance)
+		float forwardDistance = forwardHitDistance;
+		if (forwardDistance < mBoxCastDistance)
 		{
 			// Steering grows with time in the state, reaching full after 0.5 s, and with obstacle
 			// closeness; for example, cast distance 10 and hit at 4 give 0.6, shifting targetX 3
 			// units; Max keeps at least 0.03 of that.
-			float num2 = Mathf.Clamp01(state.TickTime * 2f) * Mathf.Max(0.3f, mBoxCastDistance - num) / mBoxCastDistance;
+			float turnFactor = Mathf.Clamp01(state.TickTime * 2f) * Mathf.Max(0.3f, mBoxCastDistance - forwardDistance) / mBoxCastDistance;
 			if (mIsTurnLeft)
 			{
 				if (leftHitDistance < 1f)
@@ -264,7 +264,7 @@ public class MotorcycleAI : Motorcycle
 				}
 				else
 				{
-					targetX = mSelfTrans.position.x - num2 * 5f;
+					targetX = mSelfTrans.position.x - turnFactor * 5f;
 				}
 			}
 			else if (rightHitDistance < 1f)
@@ -273,7 +273,7 @@ public class MotorcycleAI : Motorcycle
 			}
 			else
 			{
-				targetX = mSelfTrans.position.x + num2 * 5f;
+				targetX = mSelfTrans.position.x + turnFactor * 5f;
 			}
 		}
 		else
@@ -292,7 +292,7 @@ public class MotorcycleAI : Motorcycle
 			return;
 		}
 		// Eases targetX toward x = 3 or -3, on the side the bike is already on.
-		targetX = Mathf.Lerp(targetX, (float)((!mIsTurnLeft) ? (-3) : 3), state.TickTime);
+		targetX = Mathf.Lerp(targetX, (!mIsTurnLeft) ? (-3) : 3, state.TickTime);
 		if (mIsTurnLeft)
 		{
 			if (leftHitDistance < 1f)
@@ -340,6 +340,6 @@ public class MotorcycleAI : Motorcycle
 			.SetDelay(1f);
 		// Picks one of four columns; happy shifts down by 0.5, plus 0 or 0.25, so each mood uses
 		// eight cells.
-		mEmojiMaterial.mainTextureOffset = new Vector2((float)Random.Range(0, 4) * 0.25f, (0f - ((!happy) ? 0f : 0.5f)) - (float)Random.Range(0, 2) * 0.25f);
+		mEmojiMaterial.mainTextureOffset = new Vector2(Random.Range(0, 4) * 0.25f, (0f - ((!happy) ? 0f : 0.5f)) - Random.Range(0, 2) * 0.25f);
 	}
 }

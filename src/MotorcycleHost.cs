@@ -43,26 +43,26 @@ public class MotorcycleHost : Motorcycle
 
 	private void OnCollisionEnter(Collision collision)
 	{
-		MotorcycleAI component = collision.gameObject.GetComponent<MotorcycleAI>();
+		MotorcycleAI ai = collision.gameObject.GetComponent<MotorcycleAI>();
 		// A squared relative speed of 16 means only impacts faster than 4 count.
-		if (!(component != null) || collision.relativeVelocity.sqrMagnitude <= 16f)
+		if (!(ai != null) || collision.relativeVelocity.sqrMagnitude <= 16f)
 		{
 			return;
 		}
-		Transform transform = GameManager.PlayITOEffect("pengzhuang01", collision.transform, 2f);
-		transform.position = collision.contacts[0].point;
-		transform.forward = -collision.contacts[0].normal;
-		component.mainFSM.NextState = "outControl";
+		Transform effect = GameManager.PlayITOEffect("pengzhuang01", collision.transform, 2f);
+		effect.position = collision.contacts[0].point;
+		effect.forward = -collision.contacts[0].normal;
+		ai.mainFSM.NextState = "outControl";
 		// Half the relative velocity, with x clamped to ±12, is taken from the rival; the host
 		// gains only the z part; for example, x = 8 nudges targetX by 2.4, clamped to 1.5.
-		Vector3 vector = collision.relativeVelocity * 0.5f;
-		vector.x = Mathf.Clamp(vector.x, -12f, 12f);
-		component.mainRigidbody.velocity -= vector;
-		mainRigidbody.velocity += new Vector3(0f, 0f, vector.z);
-		targetX += Mathf.Clamp(vector.x * 0.3f, -1.5f, 1.5f);
+		Vector3 velocityChange = collision.relativeVelocity * 0.5f;
+		velocityChange.x = Mathf.Clamp(velocityChange.x, -12f, 12f);
+		ai.mainRigidbody.velocity -= velocityChange;
+		mainRigidbody.velocity += new Vector3(0f, 0f, velocityChange.z);
+		targetX += Mathf.Clamp(velocityChange.x * 0.3f, -1.5f, 1.5f);
 		if (this.onStrikeAI != null)
 		{
-			this.onStrikeAI(vector.sqrMagnitude);
+			this.onStrikeAI(velocityChange.sqrMagnitude);
 		}
 	}
 

@@ -130,19 +130,19 @@ public class TaskManager : MonoBehaviour
 
     public void ResetTask()
     {
-        var tasees = TaskTemplate.Lis();
+        var templates = TaskTemplate.Lis();
         int index = taskSeekIndex;
 
         taskNodes.Clear();
 
-        if (index > tasees.Count - 3)
+        if (index > templates.Count - 3)
         {
-            index = tasees.Count - 3;
+            index = templates.Count - 3;
         }
 
-        taskNodes.Add(new TaskNode(tasees[index++]));
-        taskNodes.Add(new TaskNode(tasees[index++]));
-        taskNodes.Add(new TaskNode(tasees[index++]));
+        taskNodes.Add(new TaskNode(templates[index++]));
+        taskNodes.Add(new TaskNode(templates[index++]));
+        taskNodes.Add(new TaskNode(templates[index++]));
 
         taskSeekIndex = index;
 

@@ -41,7 +41,7 @@ public class TaskNode
         if (type == template.type && state == State.processing)
         {
             instanceValue = Mathf.Clamp(value + instanceValue, 0, template.value);
-            progress = (float)instanceValue / (float)template.value;
+            progress = (float)instanceValue / template.value;
 
             if (progress == 1)
             {
@@ -91,7 +91,7 @@ public class TaskNode
 
         if (taskNode.state == State.processing)
         {
-            taskNode.progress = (float)taskNode.instanceValue / (float)taskNode.template.value;
+            taskNode.progress = (float)taskNode.instanceValue / taskNode.template.value;
         }
         else
         {
