@@ -59,7 +59,7 @@ public class MapElementTests : GameTest
 		int strikes = 0;
 		MapElementVehicle.onBeStriked = (vehicle, collision) => strikes++;
 		GameObject wreck = new GameObject("wreck");
-		wreck.layer = 11;
+		wreck.layer = GameWorldUtils.Layer_Motor;
 		wreck.AddComponent<Rigidbody>();
 		for (int i = 0; i < 2; i++) {
 			YHUtils.AddChild(new GameObject("part"), wreck.transform).AddComponent<BoxCollider>();
