@@ -105,11 +105,11 @@ public class Boss : MonoBehaviour
     void RefreshAttribute()
     {
         int attributeIndex = (int)((float)(template.maxHP - HP) / template.maxHP * template.attributeList.Count);
-        BossAttributeTemplate at = template.attributeList[attributeIndex];
-        if (at != attribute) {
-            BossAttributeTemplate old = attribute;
-            attribute = at;
-            OnAttributeChanged(at, old);
+        BossAttributeTemplate newAttribute = template.attributeList[attributeIndex];
+        if (newAttribute != attribute) {
+            BossAttributeTemplate oldAttribute = attribute;
+            attribute = newAttribute;
+            OnAttributeChanged(newAttribute, oldAttribute);
         }
     }
 

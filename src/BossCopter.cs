@@ -75,11 +75,11 @@ public class BossCopter : Boss
         line.localPosition = new Vector3(0, 0, 2);
         line.DOLocalMoveZ(Random.Range(12f, 24f), 0.15f).SetEase(Ease.Linear);
         GameManager.PlayITOEffect("saoshedibiao", null, 1).position = shootTarget;
-        Collider[] r = new Collider[1];
+        Collider[] hits = new Collider[1];
         // The one-slot buffer registers at most one Motor-layer collider. The test is centred one
         // unit behind the impact point.
-        if (Time.time - mLastHitTime > 0.25f && Physics.OverlapSphereNonAlloc(shootTarget - Vector3.forward, 0.5f, r, YHUtils.NameToLayer("Motor")) == 1) {
-            Motorcycle motor = r[0].GetComponentInParent<Motorcycle>();
+        if (Time.time - mLastHitTime > 0.25f && Physics.OverlapSphereNonAlloc(shootTarget - Vector3.forward, 0.5f, hits, YHUtils.NameToLayer("Motor")) == 1) {
+            Motorcycle motor = hits[0].GetComponentInParent<Motorcycle>();
             if (motor) {
                 mLastHitTime = Time.time;
                 GameManager.PlayITOEffect("hit", motor.transform, 1).localPosition = new Vector3(0, 1, 0);

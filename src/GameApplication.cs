@@ -84,8 +84,8 @@ public class GameApplication : YHApplicationImp
             ManuallyInitializeAds(AdsType.YH_APPLOVING_ADS);
         } else {
             try {
-                JsonData ob = LitJson.JsonMapper.ToObject(call.text);
-                string countryCode = ob["countryCode"].ToString().ToLower();
+                JsonData response = LitJson.JsonMapper.ToObject(call.text);
+                string countryCode = response["countryCode"].ToString().ToLower();
                 if (countryCode == "cn") {
                     ManuallyInitializeAds(AdsType.YH_LIGHTGAME_ADS);
                     LauchRealNameSystem();
